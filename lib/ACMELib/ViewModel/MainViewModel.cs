@@ -1,0 +1,87 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using ACME.Data;
+using ACME.Interface;
+using PropertyChanged;
+
+namespace ACME.ViewModel
+{
+    /// <summary>
+    /// The program's top view model: language, window scale, translate mode and the four kinds of sync groups.
+    /// </summary>
+    [AddINotifyPropertyChangedInterface]
+    public class MainViewModel
+    {
+        public MainViewModel()
+        {
+            SyncGroupVM = new AllSyncGroupDefine { Owner = this, Type = GroupType.AllOutput };
+            SyncPairGroupVM = new PairSyncGroupDefine { Owner = this, Type = GroupType.OutputSACD };
+            SyncGainGroupVM = new GainSyncGroupDefine { Owner = this, Type = GroupType.OutputGain };
+            SyncDelayGroupVM = new DelaySyncGroupDefine { Owner = this, Type = GroupType.OutputDelay };
+        }
+
+        public IContext Context { get; set; }
+
+        public SyncMode CurrentSyncMode { get; set; }
+
+        public ISyncConfig SyncLogicConfig { get; set; }
+
+        public string CultureKey { get; set; }
+
+        public ObservableCollection<KeyNamePair> SupportLang { get; } = new ObservableCollection<KeyNamePair>();
+
+        public bool HighDentity { get; set; }
+
+        public bool EnoughHeight { get; set; }
+
+        public bool ShowWindowMax { get; set; }
+
+        public double ScaleX { get; set; } = 1;
+
+        public double ScaleY { get; set; } = 1;
+
+        public bool InTranslateMode { get; set; }
+
+        public AllSyncGroupDefine SyncGroupVM { get; set; }
+
+        public PairSyncGroupDefine SyncPairGroupVM { get; set; }
+
+        public GainSyncGroupDefine SyncGainGroupVM { get; set; }
+
+        public DelaySyncGroupDefine SyncDelayGroupVM { get; set; }
+
+        public bool DisablePairSyncGroup { get; set; }
+
+        public bool ShowSyncGroupSelectButton { get; set; }
+
+        public int UIGroupCount { get; set; }
+
+        public ObservableCollection<string> DelayGroupList { get; } = new ObservableCollection<string>();
+
+        public OutputTypePopupViewVM CurrentOVM { get; } = new OutputTypePopupViewVM();
+
+        /// <summary>
+        /// Reads the channels' delays back from the device.
+        /// </summary>
+        public void StartDelaySync()
+        {
+            Context?.Controller?.ReadDelays();
+        }
+
+        /// <summary>
+        /// Writes an edited channel, after copying the edit to the channels linked with it in each kind of group.
+        /// </summary>
+        public IList<OutputChannelData> CommitChannel(OutputChannelData channel)
+        {
+            var changed = SyncGroupVM.CopyToLinked(channel)
+                .Concat(SyncPairGroupVM.CopyToLinked(channel))
+                .Concat(SyncGainGroupVM.CopyToLinked(channel))
+                .Concat(SyncDelayGroupVM.CopyToLinked(channel))
+                .Distinct()
+                .ToList();
+            Context?.Controller?.WriteChannel(channel);
+            return changed;
+        }
+    }
+}
