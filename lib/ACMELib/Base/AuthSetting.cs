@@ -18,6 +18,9 @@ namespace ACME.Base
 
         public string Password { get; set; }
 
+        /// <summary>The input the scene starts with.</summary>
+        public LineInSourceType Source { get; set; }
+
         public bool IsLocked
         {
             get { return !StringUtil.IsNullOrEmpty(Password) && !IsUnLock; }

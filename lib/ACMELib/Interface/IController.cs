@@ -32,6 +32,8 @@ namespace ACME.Interface
 
         ErrorEventArgs SaveToDefaultScenario(int no);
 
+        ErrorEventArgs SetSceneSource(uint no, LineInSourceType source);
+
         ErrorEventArgs ResetChannel(uint channelNo);
 
         ErrorEventArgs ResetAllChannels();

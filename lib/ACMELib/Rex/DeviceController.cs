@@ -84,6 +84,7 @@ namespace ACME.Rex
                 var sceneSettings = sceneRead.Reason == FailReason.Success ? Data.DeviceData.ReadSettings((byte[])sceneRead.Value) : null;
                 scene.Name = sceneSettings?.Name ?? "";
                 scene.Password = sceneSettings?.Password;
+                scene.Source = sceneSettings?.DefaultLineIn ?? LineInSourceType.LineInput1;
                 scene.IsUnLock = false;
                 scene.IsCurrent = scene.No == data.CurrentScene;
             }
@@ -165,6 +166,30 @@ namespace ACME.Rex
         public ErrorEventArgs SaveToDefaultScenario(int no)
         {
             return SaveScene((uint)no, data.Auth.First(s => s.No == no).Name);
+        }
+
+        /// <summary>
+        /// Sets the input a saved scene starts with.
+        /// </summary>
+        public ErrorEventArgs SetSceneSource(uint no, LineInSourceType source)
+        {
+            if (!Connected)
+            {
+                return new ErrorEventArgs(FailReason.NotConnected);
+            }
+            var read = SDK.ReadScene(Device, no);
+            var stored = read.Reason == FailReason.Success ? Data.DeviceData.ReadSettings((byte[])read.Value) : null;
+            if (stored == null)
+            {
+                return new ErrorEventArgs(FailReason.InvalidData);
+            }
+            stored.DefaultLineIn = source;
+            var result = SDK.WriteScene(Device, no, JsonSerializer.SerializeToUtf8Bytes(stored));
+            if (result.Reason == FailReason.Success)
+            {
+                data.Auth.First(s => s.No == no).Source = source;
+            }
+            return result;
         }
 
         public ErrorEventArgs ResetChannel(uint channelNo)
