@@ -1,8 +1,6 @@
 using ACME.Base;
-using ACME.Communication;
 using ACME.Interface;
 using ACME.UIBase;
-using ACME.WebInterface;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;

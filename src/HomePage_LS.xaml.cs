@@ -3,14 +3,8 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using Microsoft.Win32;
 using ACME.Base;
-using ACME.Base.Commander;
-using ACME.Base.Pattern;
-using ACME.Base.Source;
-using ACME.Base.Source.Site;
-using ACME.Base.Source.Sample;
 using ACME.Interface;
 using ACME.UIBase;
-using ACME.Element;
 using ACME.ExtControl;
 
 

@@ -1,5 +1,4 @@
 using ACME.UIBase;
-using ACMELib;
 using ElriFen;
 using System;
 using System.Windows;

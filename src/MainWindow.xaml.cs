@@ -1,8 +1,6 @@
 #region ;
 using ACME.ExtControl;
 using ACME.UIBase;
-using ACMELib;
-using ChineseConverter;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -17,8 +15,6 @@ using Point = System.Windows.Point;
 using System.Reflection;
 
 using DoubleCombinations = System.Collections.Generic.IEnumerator<System.Tuple<double, double>>;
-using Xceed.Wpf.Toolkit.PropertyGrid;
-using Xceed.Wpf.Toolkit.PropertyGrid.Editors;
 using ACME.ViewModel;
 
 #endregion

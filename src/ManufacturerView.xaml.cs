@@ -11,7 +11,6 @@ using Microsoft.Win32;
 using Xceed.Wpf.Toolkit;
 
 using ACME.Base;
-using ACME.Base.Config;
 using ACME.Interface;
 using ACME.UIBase;
 using ACME.UIBase.Setting;

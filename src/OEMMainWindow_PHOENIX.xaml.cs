@@ -4,7 +4,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 
 using ACME.UIBase;
-using ACME.UIBase.ResourceLib;
 using System.Windows.Controls.Primitives;
 namespace ACME
 {

@@ -1,7 +1,5 @@
 using ACME;
 using ACME.Data;
-using ACME.Extend;
-using ACME.Util;
 using ACME.ViewModel;
 using PropertyChanged;
 

@@ -3,8 +3,6 @@ using System.Windows.Controls;
 using ACME.Device;
 using ACME.Data;
 using NLog;
-using ACME.DataFile;
-using ACME.Proxy;
 using ACME.Interface;
 
 namespace ACME

@@ -1,11 +1,8 @@
 using System;
-using ACME.Comm;
-using ACME.Web.Data;
 using System.Runtime.CompilerServices;
 using ACME.Interface;
 using ACME.ViewModel;
 using ACME.Data;
-using ACMELib.Interface;
 
 namespace ACME
 {

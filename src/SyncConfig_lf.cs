@@ -1,5 +1,4 @@
 using ACME.Data;
-using ACME.Data.Device;
 using ACME.ViewModel;
 
 namespace ACME

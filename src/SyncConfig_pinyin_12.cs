@@ -3,8 +3,6 @@ using ACME.ViewModel;
 using System.Windows;
 using ACMEUIBase;
 using System.Windows.Controls;
-using ACMEEntity;
-using ACMEConst;
 using System.Runtime.CompilerServices;
 using NLog;
 

@@ -16,7 +16,6 @@ using ACME.Interface;
 using ACME.ViewModel;
 using ACME.Communicate;
 using ACME.UIBase;
-using ACME.UIBase.Helper;
 using NLog;
 using NLog.Config;
 using NLog.Targets;
