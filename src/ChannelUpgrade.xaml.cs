@@ -13,6 +13,8 @@ namespace ACME
 {
     public partial class UpdateView : UpdateViewBase
     {
+        public UpdateView() { InitializeComponent(); }
+
         #region Declarations
         /// <summary>
         /// Starts empty rather than null.

@@ -12,8 +12,10 @@ namespace ACME
     /// <summary>
     /// Interaction logic for MainWindow.xaml
     /// </summary>
-    public partial class MainWindow
+    public partial class MainView
     {
+        public MainView(Interface.IContext context) : base(context) { }
+
         /// <summary>
         /// Translation helper window; it stays null until the helper is first opened, so every use
         /// checks for null.

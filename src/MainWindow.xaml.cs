@@ -23,6 +23,8 @@ namespace ACME
 {
     public partial class MainWindow : MainWindowBase
     {
+        public MainWindow(Interface.IContext context) : base(context) { }
+
         #region CurveViewBase
         /// <summary>
         /// Maps the controls named in the markup onto the abstract members that the base window

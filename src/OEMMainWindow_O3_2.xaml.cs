@@ -14,6 +14,8 @@ namespace ACME
     [AddINotifyPropertyChangedInterface]
     public partial class OEMMainWindow_O3_2 : MainWindowBase
     {
+        public OEMMainWindow_O3_2(Interface.IContext context) : base(context) { }
+
         /// <summary>
         /// These overrides hand this layout's named XAML elements to MainWindowBase, so renaming an
         /// element in the XAML means changing the matching override here.

@@ -12,6 +12,8 @@ namespace ACME
     /// </summary>
     public partial class OEMMainWindow_PHOENIX : MainWindowBase
     {
+        public OEMMainWindow_PHOENIX(Interface.IContext context) : base(context) { }
+
         #region Properties
         /// <summary>
         /// Each override hands the shared base window one of this window's named controls, so the

@@ -20,6 +20,8 @@ namespace ACME
     /// </summary>
     public partial class OEMMainWindow_SME : MainWindowBase
     {
+        public OEMMainWindow_SME(Interface.IContext context) : base(context) { }
+
         #region Custom UI component (objects) define, override these when create ACME controller
         /// <summary>
         /// These overrides hand the base window the controls declared in this window's XAML.

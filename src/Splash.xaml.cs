@@ -15,6 +15,12 @@ namespace ACME {
     /// Interaction logic for Splash.xaml
     /// </summary>
     public partial class Splash : INotifyPropertyChanged {
+        public Splash(string centerText) {
+            CenterText = centerText;
+            InitializeComponent();
+            DataContext = this;
+        }
+
         private string _statusText;
 
         public string StatusText {
@@ -58,7 +64,7 @@ namespace ACME {
         public void SetStatus(string statusText, int percent = -1) {
             // Marshals onto the UI thread at Render priority so status changes from a loader
             // thread are shown at once.
-            App.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Render, new Action(() => {
+            Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Render, new Action(() => {
                 StatusText = statusText;
                 // A negative percent, the default, leaves the progress value unchanged and updates
                 // only the text.
@@ -78,7 +84,7 @@ namespace ACME {
             // Invoking an empty action at Render priority makes the dispatcher process pending
             // layout and render work first, so the new log line and loading text are drawn before
             // the caller carries on with blocking startup work.
-            App.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Render, new Action(() => { }));
+            Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Render, new Action(() => { }));
         }
 
         public void AppendLogError(string errMsg) {
@@ -96,12 +102,12 @@ namespace ACME {
 
         private void BtnLog_Click(object sender, RoutedEventArgs e) {
 
-            // Only works when the logging configuration defines a memory target named "bootlog";
+            // Only works when the logging configuration defines a memory target named "memory";
             // otherwise the click does nothing.
-            var memTarget = LogManager.Configuration.FindTargetByName<MemoryTarget>("bootlog");
+            var memTarget = LogManager.Configuration.FindTargetByName<MemoryTarget>("memory");
             if (memTarget != null) {
                 var result = Helper.UploadBootLog(string.Join("\n", memTarget.Logs));
-                (App.Current as ElriFen.App).LogBootInfo("jdoe@mail.example 送支援結果:" + result);
+                (Application.Current as ElriFen.App).LogBootInfo("jdoe@mail.example 送支援結果:" + result);
             }
 
         }
