@@ -144,7 +144,7 @@ namespace ACME
         {
             // Copies cached keys over the application's resources one by one. A language that was
             // never loaded has no cached entry and leaves the resources untouched.
-            var resources = app.Properties["key_dc_1_" + lang] as ResourceDictionary;
+            var resources = app.Properties["key_dc_1_" + lang.ToLower()] as ResourceDictionary;
             if(resources != null)
                 try
                 {
@@ -215,9 +215,9 @@ namespace ACME
             var e = langKey.ToLower();
             langKey = e;
             bool convert = false;
-            if (langKey.Equals("zh-CHT"))
+            if (langKey.Equals("zh-cht"))
             {
-                langKey = "zh-CHS";
+                langKey = "zh-chs";
                 convert = true;
             }
             List<string> list = new List<string>{

@@ -348,7 +348,7 @@ namespace ACME
                             this.Vm.TemperatureSensor = buffer[offset + 4] == 1;
                             this.Vm.VoltageSensor = buffer[offset + 5] == 1;
                             this.Vm.TemperatureLimit = ByteArrayUtil.GetUShort(buffer, offset + 6, true);
-                            this.Vm.OTGSupportCharge = buffer[8] == 1;
+                            this.Vm.OTGSupportCharge = buffer[offset + 8] == 1;
                         }
 
                         // The remark is a length-prefixed string as written by

@@ -5,7 +5,7 @@ using PropertyChanged;
 
 namespace ACME
 {
-    [ImplementPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class SyncConfig_ati : ISyncConfig
     {
         public void SetConfig(MainViewModel mainVm)

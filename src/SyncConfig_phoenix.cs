@@ -32,5 +32,14 @@ namespace ACME
 			// Set to false even though the pair group is disabled above.
 			mainVm.SyncPairGroupVM.UseOutputTypeMatchPolicy = false;
 		}
+
+		/// <summary>
+		/// SetConfig sets what SyncConfig_auto_sync's does, so the groups are built as there.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public void SetConfigDefault(ACME.ViewModel.MainViewModel mainVm, uint channelCount)
+		{
+			new SyncConfig_auto_sync().SetConfigDefault(mainVm, channelCount);
+		}
 	}
 }

@@ -161,7 +161,7 @@ namespace ACME
         /// Merges two resource dictionaries for one culture. The second assembly is applied after
         /// the first, so on a duplicate key its wording wins.
         /// </summary>
-        public SortedDictionary<string, string> GetDictionary(string cultureKey = "cn")
+        public SortedDictionary<string, string> GetDictionary(string cultureKey = "zh-CHS")
         {
             string cnXamlPath = "/ACMEUIBase;component/Language/" + cultureKey + ".xaml";
             string twXamlPath = "/SOLDELOR;component/Language/" + cultureKey + ".xaml";
@@ -259,20 +259,20 @@ namespace ACME
             #endregion Add_Column
 
             // Setup base language rows.
-            foreach (var kvp in this.GetDictionary("cn"))
+            foreach (var kvp in this.GetDictionary("zh-CHS"))
             {
                 // Keys starting with "Admin_" get neither a row nor an allLang entry.
                 if (kvp.Key.StartsWith("Admin_")) continue;
                 DataRow dataRow = this.resourceLang.NewRow();
                 dataRow["KEY"] = kvp.Key;
                 this.resourceLang.Rows.Add(dataRow);
-                SortedDictionary<string, DictionaryItem> temp = this.allLang["cn"];
+                SortedDictionary<string, DictionaryItem> temp = this.allLang["zh-CHS"];
                 string key = kvp.Key;
                 DictionaryItem item = new DictionaryItem()
                 {
                     Key = kvp.Key
                 };
-                item.Culture = "cn";
+                item.Culture = "zh-CHS";
                 item.OrigValue = kvp.Value;
                 item.OldValue = kvp.Value;
                 item.CurrentValue = kvp.Value;
@@ -280,7 +280,7 @@ namespace ACME
             }
 
             // Setup allLang dictionary.
-            foreach (KeyNamePair ln in this.mvm.SupportLang.Where(x => x.Name != "cn"))
+            foreach (KeyNamePair ln in this.mvm.SupportLang.Where(x => x.Name != "zh-CHS"))
             {
                 foreach (var kvp in this.GetDictionary(ln.Name))
                 {
@@ -465,7 +465,7 @@ namespace ACME
         {
             // Find in all grid.
             DataRow dr = null;
-            if (this.allLang["cn"].ContainsKey(keyword))
+            if (this.allLang["zh-CHS"].ContainsKey(keyword))
             {
                 dr = this.resourceLang.Rows.Find(keyword);
             }
