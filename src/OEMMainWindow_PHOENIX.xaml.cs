@@ -4,7 +4,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 
 using ACME.UIBase;
-using ACME.UIBase.ResourceLib;
 using System.Windows.Controls.Primitives;
 namespace ACME
 {
@@ -13,6 +12,8 @@ namespace ACME
     /// </summary>
     public partial class OEMMainWindow_PHOENIX : MainWindowBase
     {
+        public OEMMainWindow_PHOENIX(Interface.IContext context) : base(context) { }
+
         #region Properties
         /// <summary>
         /// Each override hands the shared base window one of this window's named controls, so the
