@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using ACME.Base;
 using ACME.Data;
 using ACME.Interface;
 using PropertyChanged;
@@ -60,6 +61,44 @@ namespace ACME.ViewModel
         public ObservableCollection<string> DelayGroupList { get; } = new ObservableCollection<string>();
 
         public OutputTypePopupViewVM CurrentOVM { get; } = new OutputTypePopupViewVM();
+
+        /// <summary>
+        /// The channel the main window edits: its EQ, filters and curve.
+        /// </summary>
+        public OutputChannelData CurrentChannel { get; set; }
+
+        /// <summary>
+        /// The scene last loaded, null for none.
+        /// </summary>
+        public AuthSetting CurrentScene
+        {
+            get { return Context?.ActiveDeviceData?.Auth.FirstOrDefault(s => s.IsCurrent); }
+        }
+
+        /// <summary>
+        /// The current scene while its password has not been given, else null.
+        /// </summary>
+        public AuthSetting LockedScene
+        {
+            get { return CurrentScene != null && CurrentScene.IsLocked ? CurrentScene : null; }
+        }
+
+        /// <summary>
+        /// After the device data was built again, keeps the channel of the same number, else takes the first.
+        /// </summary>
+        public void ResetCurrentChannel()
+        {
+            var channels = Context.ActiveDeviceData.OutputChannelDatas.OfType<OutputChannelData>();
+            CurrentChannel = channels.FirstOrDefault(c => c.OutputChannelNo == CurrentChannel?.OutputChannelNo) ?? channels.FirstOrDefault();
+        }
+
+        /// <summary>
+        /// The mix view shows the cells of the current output channel.
+        /// </summary>
+        public bool IsCurrentOutput(MixGain cell)
+        {
+            return CurrentChannel != null && cell.OutputChannelNo == CurrentChannel.OutputChannelNo;
+        }
 
         /// <summary>
         /// Reads the channels' delays back from the device.
