@@ -1,13 +1,11 @@
 using ACME;
 using ACME.Data;
-using ACME.Extend;
-using ACME.Util;
 using ACME.ViewModel;
 using PropertyChanged;
 
 namespace ACME
 {
-    [ImplementPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class SyncConfig_ati : ISyncConfig
     {
         public void SetConfig(MainViewModel mainVm)
