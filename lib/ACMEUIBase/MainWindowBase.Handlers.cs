@@ -53,8 +53,8 @@ namespace ACME.UIBase
             {
                 return;
             }
-            items[0].Header = ResourceText("MENU_RESET_CHANNEL");
-            items[1].Header = ResourceText("MENU_RESET_ALL_CHANNELS");
+            items[0].Header = ResourceText("Menu_ResetChannel");
+            items[1].Header = ResourceText("Menu_ResetAllChannels");
             items[0].Click -= ResetChannel_Click;
             items[0].Click += ResetChannel_Click;
             items[1].Click -= ResetAllChannels_Click;
@@ -146,7 +146,7 @@ namespace ACME.UIBase
         /// <summary>
         /// The About view; with Ctrl held, the firmware update view.
         /// </summary>
-        protected void LeftTopBorder_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        protected void LeftTopBorder_MouseLeftButtonUp(object sender, RoutedEventArgs e)
         {
             ShowDialogView(Keyboard.Modifiers == ModifierKeys.Control ? UpdateViewControl : AboutViewControl);
         }

@@ -204,10 +204,10 @@ namespace ACME.UIBase
             if (SelectGroupMenu != null)
             {
                 SelectGroupMenu.Items.Clear();
-                AddMenuItem(SelectGroupMenu, "MENU_CHANNEL_GROUPS", true, () => ShowSyncGroups(Vm.SyncGroupVM));
-                AddMenuItem(SelectGroupMenu, "MENU_PAIR_GROUPS", !Vm.DisablePairSyncGroup, () => ShowSyncGroups(Vm.SyncPairGroupVM));
-                AddMenuItem(SelectGroupMenu, "MENU_ALL_SYNC_SETTING", true, () => ShowSyncSetting(context.AllSyncSettingFromType));
-                AddMenuItem(SelectGroupMenu, "MENU_PAIR_SYNC_SETTING", !Vm.DisablePairSyncGroup, () => ShowSyncSetting(context.PairSyncSettingFromType));
+                AddMenuItem(SelectGroupMenu, "Menu_ChannelGroups", true, () => ShowSyncGroups(Vm.SyncGroupVM));
+                AddMenuItem(SelectGroupMenu, "Menu_PairGroups", !Vm.DisablePairSyncGroup, () => ShowSyncGroups(Vm.SyncPairGroupVM));
+                AddMenuItem(SelectGroupMenu, "Menu_AllSyncSetting", true, () => ShowSyncSetting(context.AllSyncSettingFromType));
+                AddMenuItem(SelectGroupMenu, "Menu_PairSyncSetting", !Vm.DisablePairSyncGroup, () => ShowSyncSetting(context.PairSyncSettingFromType));
             }
             RefreshMenusHighLight(Vm.CurrentScene?.No ?? 0);
         }
@@ -221,11 +221,11 @@ namespace ACME.UIBase
             menu.Items.Clear();
             foreach (var scene in Controller.DeviceData.Auth)
             {
-                menu.Items.Add(new MenuItem { Header = ResourceText("MENU_SCENE") + " " + scene.No + " " + scene.Name, Command = command, CommandParameter = scene.No, CommandTarget = this });
+                menu.Items.Add(new MenuItem { Header = ResourceText("Menu_Scene") + " " + scene.No + " " + scene.Name, Command = command, CommandParameter = scene.No, CommandTarget = this });
             }
             if (withAll)
             {
-                menu.Items.Add(new MenuItem { Header = ResourceText("MENU_ALL_SCENES"), Command = command, CommandTarget = this });
+                menu.Items.Add(new MenuItem { Header = ResourceText("Menu_AllScenes"), Command = command, CommandTarget = this });
             }
         }
 
