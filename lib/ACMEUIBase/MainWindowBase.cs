@@ -318,7 +318,8 @@ namespace ACME.UIBase
             var dialog = new OpenFileDialog { Filter = SceneFileFilter };
             if (dialog.ShowDialog(this) == true)
             {
-                Run(() => Controller.ImportScenes(dialog.FileName, no));
+                string path = dialog.FileName;
+                Run(() => Controller.ImportScenes(path, no));
             }
         }
 
@@ -328,7 +329,8 @@ namespace ACME.UIBase
             var dialog = new SaveFileDialog { Filter = SceneFileFilter };
             if (dialog.ShowDialog(this) == true)
             {
-                Run(() => Controller.ExportScenes(dialog.FileName, no));
+                string path = dialog.FileName;
+                Run(() => Controller.ExportScenes(path, no));
             }
         }
 
