@@ -2,18 +2,12 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using ACME.Utilitys;
 using ACME.ViewModel;
-using ACME.ViewModel.File;
-using ACME.Utilitys.TCP;
 using ACME.UIBase;
 using ACME.Base;
 using NLog;
 using System.Windows.Threading;
-using ACME.Base.util;
-using ACME.DataModel;
 using ACME.Interface;
-using ACME.Protocol;
 using ACME.ExtControl;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,6 +20,8 @@ namespace ACME
     /// </summary>
     public partial class OEMMainWindow_SME : MainWindowBase
     {
+        public OEMMainWindow_SME(Interface.IContext context) : base(context) { }
+
         #region Custom UI component (objects) define, override these when create ACME controller
         /// <summary>
         /// These overrides hand the base window the controls declared in this window's XAML.
