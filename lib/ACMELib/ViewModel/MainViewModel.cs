@@ -1,19 +1,20 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Linq;
 using ACME.Base;
 using ACME.Data;
 using ACME.Interface;
-using PropertyChanged;
 
 namespace ACME.ViewModel
 {
     /// <summary>
     /// The program's top view model: language, window scale, translate mode and the four kinds of sync groups.
     /// </summary>
-    [AddINotifyPropertyChangedInterface]
-    public class MainViewModel
+    public class MainViewModel : INotifyPropertyChanged
     {
+        public event PropertyChangedEventHandler PropertyChanged;
+
         public MainViewModel()
         {
             SyncGroupVM = new AllSyncGroupDefine { Owner = this, Type = GroupType.AllOutput };
