@@ -7,8 +7,6 @@ namespace ACME
 {
     public partial class About : AboutBase
     {
-        public About() { InitializeComponent(); }
-
 		/// <summary>
 		/// Hands the base class this window's log, scroller and progress bar, so shared update
 		/// logic writes into these named XAML elements.

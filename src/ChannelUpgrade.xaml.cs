@@ -13,8 +13,6 @@ namespace ACME
 {
     public partial class UpdateView : UpdateViewBase
     {
-        public UpdateView() { InitializeComponent(); }
-
         #region Declarations
         /// <summary>
         /// Starts empty rather than null.

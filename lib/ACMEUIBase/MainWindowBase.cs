@@ -138,6 +138,7 @@ namespace ACME.UIBase
             {
                 combo.SourceUpdated += (s, e) => Controller.WriteSettings();
             }
+            EQList?.AddHandler(Binding.SourceUpdatedEvent, new EventHandler<DataTransferEventArgs>((s, e) => CommitCurrentChannel()));
             CurveSelectorControl?.SelectionChanged += (s, e) => ReInitCurveCanvas();
             LockSceneViewControl?.CloseRequested += (s, e) => CheckLock();
             CurveCanvas?.ClipToBounds = true;

@@ -13,8 +13,8 @@ namespace ACME.UIBase
     /// </summary>
     public abstract class UpDownBase<T> : UserControl where T : struct, INumber<T>, IMinMaxValue<T>
     {
-        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(T?), typeof(UpDownBase<T>),
-            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnValueChanged));
+        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(T), typeof(UpDownBase<T>),
+            new FrameworkPropertyMetadata(T.Zero, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnValueChanged));
 
         public static readonly RoutedEvent ValueChangedEvent = EventManager.RegisterRoutedEvent("ValueChanged", RoutingStrategy.Bubble,
             typeof(RoutedPropertyChangedEventHandler<object>), typeof(UpDownBase<T>));
@@ -25,8 +25,8 @@ namespace ACME.UIBase
         {
             var up = new RepeatButton { Content = "▲", FontSize = 7 };
             var down = new RepeatButton { Content = "▼", FontSize = 7 };
-            up.Click += (s, e) => Take(Value.GetValueOrDefault() + Increment);
-            down.Click += (s, e) => Take(Value.GetValueOrDefault() - Increment);
+            up.Click += (s, e) => Take(Value + Increment);
+            down.Click += (s, e) => Take(Value - Increment);
             text.LostFocus += (s, e) => TakeText();
             text.KeyDown += (s, e) =>
             {
@@ -40,9 +40,9 @@ namespace ACME.UIBase
             Content = new DockPanel { Children = { buttons, text } };
         }
 
-        public T? Value
+        public T Value
         {
-            get { return (T?)GetValue(ValueProperty); }
+            get { return (T)GetValue(ValueProperty); }
             set { SetValue(ValueProperty, value); }
         }
 

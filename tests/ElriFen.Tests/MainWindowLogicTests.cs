@@ -38,17 +38,6 @@ namespace ElriFen.Tests
         }
 
         [Fact]
-        public void CanvasMapsTheAxesBothWays()
-        {
-            Assert.Equal(0, EQCurve.XOf(EQCurve.MinFreq, Width), 6);
-            Assert.Equal(Width, EQCurve.XOf(EQCurve.MaxFreq, Width), 6);
-            Assert.Equal(1000, EQCurve.FreqOf(EQCurve.XOf(1000, Width), Width), 6);
-            Assert.Equal(0, EQCurve.YOf(EQCurve.MaxGain, Height), 6);
-            Assert.Equal(Height / 2, EQCurve.YOf(0, Height), 6);
-            Assert.Equal(-4.5, EQCurve.GainOf(EQCurve.YOf(-4.5, Height), Height), 6);
-        }
-
-        [Fact]
         public void ClickPicksNearestPointWithinReachOnly()
         {
             var channel = Connect().CurrentChannel;

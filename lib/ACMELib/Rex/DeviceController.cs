@@ -80,8 +80,7 @@ namespace ACME.Rex
             }
             foreach (var scene in data.Auth)
             {
-                var sceneRead = SDK.ReadScene(Device, scene.No);
-                var sceneSettings = sceneRead.Reason == FailReason.Success ? Data.DeviceData.ReadSettings((byte[])sceneRead.Value) : null;
+                var sceneSettings = StoredScene(scene.No);
                 scene.Name = sceneSettings?.Name ?? "";
                 scene.Password = sceneSettings?.Password;
                 scene.Source = sceneSettings?.DefaultLineIn ?? LineInSourceType.LineInput1;
@@ -89,6 +88,15 @@ namespace ACME.Rex
                 scene.IsCurrent = scene.No == data.CurrentScene;
             }
             return Success(data);
+        }
+
+        /// <summary>
+        /// The settings saved in scene no, null when it was never saved or cannot be read.
+        /// </summary>
+        private DeviceSettings StoredScene(uint no)
+        {
+            var read = SDK.ReadScene(Device, no);
+            return read.Reason == FailReason.Success ? Data.DeviceData.ReadSettings((byte[])read.Value) : null;
         }
 
         public ErrorEventArgs WriteSettings()
@@ -133,8 +141,7 @@ namespace ACME.Rex
             {
                 return new ErrorEventArgs(FailReason.NotConnected);
             }
-            var read = SDK.ReadScene(Device, no);
-            var stored = read.Reason == FailReason.Success ? Data.DeviceData.ReadSettings((byte[])read.Value) : null;
+            var stored = StoredScene(no);
             if (stored == null)
             {
                 return new ErrorEventArgs(FailReason.InvalidData);
@@ -159,6 +166,7 @@ namespace ACME.Rex
             if (result.Reason == FailReason.Success)
             {
                 scene.Name = name;
+                scene.Source = data.DefaultLineIn;
             }
             return result;
         }
@@ -177,8 +185,7 @@ namespace ACME.Rex
             {
                 return new ErrorEventArgs(FailReason.NotConnected);
             }
-            var read = SDK.ReadScene(Device, no);
-            var stored = read.Reason == FailReason.Success ? Data.DeviceData.ReadSettings((byte[])read.Value) : null;
+            var stored = StoredScene(no);
             if (stored == null)
             {
                 return new ErrorEventArgs(FailReason.InvalidData);
@@ -221,8 +228,7 @@ namespace ACME.Rex
             var file = new SceneFile { Version = AppVersion.ToString() };
             foreach (var scene in data.Auth.Where(s => no == null || s.No == no))
             {
-                var read = SDK.ReadScene(Device, scene.No);
-                var stored = read.Reason == FailReason.Success ? Data.DeviceData.ReadSettings((byte[])read.Value) : null;
+                var stored = StoredScene(scene.No);
                 if (stored != null)
                 {
                     file.Scenes.Add(new SceneEntry { No = scene.No, Settings = stored });
