@@ -19,7 +19,6 @@ namespace ACME.ViewModel
     public enum SyncMode
     {
         PC,
-        Device,
     }
 
     [AddINotifyPropertyChangedInterface]
