@@ -91,7 +91,12 @@ namespace ACME.Data
         /// </summary>
         public byte[] SaveSettings(string name, string password)
         {
-            var settings = new DeviceSettings
+            return JsonSerializer.SerializeToUtf8Bytes(Settings(name, password));
+        }
+
+        public DeviceSettings Settings(string name, string password)
+        {
+            return new DeviceSettings
             {
                 Name = name,
                 Password = password,
@@ -104,7 +109,6 @@ namespace ACME.Data
                 SuperBass = SuperBass,
                 CurrentScene = CurrentScene,
             };
-            return JsonSerializer.SerializeToUtf8Bytes(settings);
         }
 
         /// <summary>

@@ -379,7 +379,7 @@ namespace ACME.Rex
             {
                 return result;
             }
-            data.LoadSettings(Data.DeviceData.ReadSettings(Data.DeviceData.CreateDefault(data.DataDescription, eqCount).SaveSettings(null, null)));
+            data.LoadSettings(Data.DeviceData.CreateDefault(data.DataDescription, eqCount).Settings(null, null));
             return ReadAllData();
         }
 

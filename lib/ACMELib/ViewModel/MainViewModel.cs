@@ -112,16 +112,13 @@ namespace ACME.ViewModel
         /// <summary>
         /// Writes an edited channel, after copying the edit to the channels linked with it in each kind of group.
         /// </summary>
-        public IList<OutputChannelData> CommitChannel(OutputChannelData channel)
+        public void CommitChannel(OutputChannelData channel)
         {
-            var changed = SyncGroupVM.CopyToLinked(channel)
-                .Concat(SyncPairGroupVM.CopyToLinked(channel))
-                .Concat(SyncGainGroupVM.CopyToLinked(channel))
-                .Concat(SyncDelayGroupVM.CopyToLinked(channel))
-                .Distinct()
-                .ToList();
+            SyncGroupVM.CopyToLinked(channel);
+            SyncPairGroupVM.CopyToLinked(channel);
+            SyncGainGroupVM.CopyToLinked(channel);
+            SyncDelayGroupVM.CopyToLinked(channel);
             Context?.Controller?.WriteChannel(channel);
-            return changed;
         }
     }
 }

@@ -222,19 +222,17 @@ namespace ACME.ViewModel
         /// <summary>
         /// After an edit of a linking channel, the other linking channels of its group take the same values.
         /// </summary>
-        public IList<OutputChannelData> CopyToLinked(OutputChannelData source)
+        public void CopyToLinked(OutputChannelData source)
         {
             var status = LinkStatusOf(source);
             if (!status.Linking)
             {
-                return new List<OutputChannelData>();
+                return;
             }
-            var linked = Channels.Where(c => c != source && LinkStatusOf(c).Linking && LinkStatusOf(c).LinkingGroup == status.LinkingGroup).ToList();
-            foreach (var channel in linked)
+            foreach (var channel in Channels.Where(c => c != source && LinkStatusOf(c).Linking && LinkStatusOf(c).LinkingGroup == status.LinkingGroup))
             {
                 CopyParts(channel, source);
             }
-            return linked;
         }
 
         protected virtual uint? MainOf(OutputChannelSyncGroup define)
