@@ -21,7 +21,7 @@ namespace ACME.Rex
 
         public static string OEMMainWindowClass = "";
 
-        public static bool ShowLog = false;
+        public static bool ShowLog = true;
 
         public static string FixLanguage = "";
 

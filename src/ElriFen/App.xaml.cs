@@ -602,7 +602,8 @@ namespace ElriFen
             if (mBootCompleted)
             {
                 NLog.LogManager.Configuration.RemoveTarget("bootlog");
-                mBootWindow.Close();
+                mBootWindow.Closing += (s, args) => { args.Cancel = true; mBootWindow.Hide(); };
+                mBootWindow.Hide();
             }
             else
             {
@@ -663,6 +664,7 @@ namespace ElriFen
 				"PROMPT_TITLE",
 				MessageBoxImage.Hand, MessageBoxButton.OK, null);
 				lut.ShowDialog();
+				e.Handled = true;
 			}
 			else if (!(e.Exception is NotSupportedException) && !(e.Exception is IndexOutOfRangeException))
 			{
