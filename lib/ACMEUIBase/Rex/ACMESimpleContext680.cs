@@ -105,9 +105,8 @@ namespace ACME.Rex
         /// </summary>
         public void ShowToast(string message, MessageBoxType type)
         {
-            var text = Application.Current?.TryFindResource(message) as string ?? message;
             var image = type == MessageBoxType.Error ? MessageBoxImage.Error : MessageBoxImage.Information;
-            new MessageBox(text, "", image, MessageBoxButton.OK, Application.Current?.MainWindow).ShowDialog();
+            new MessageBox(message, "", image, MessageBoxButton.OK, Application.Current?.MainWindow).ShowDialog();
         }
     }
 }
