@@ -159,6 +159,14 @@ namespace ACME
             }
         }
 
+        protected override NoiseLevelUpDown NoiseLevelUpDownControl
+        {
+            get
+            {
+                return numNoiseLevel;
+            }
+        }
+
         /// <summary>
         /// Dialogs are hosted inside DialogMask, which overlays the whole layout.
         /// </summary>

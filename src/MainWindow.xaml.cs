@@ -35,6 +35,7 @@ namespace ACME
         protected override ListBox ChannelList { get { return channelList; } }
         protected override ListBox EQList { get { return eqList; } }
         protected override ListBox InSourceLabelList { get { return InputLabelList; } }
+        protected override ListBox InOutGainList { get { return GainInOutSetting; } }
         protected override ComboBox HpfFilterCombo { get { return HpfCombo; } }
         protected override ComboBox HpfSloperCombo { get { return HpfSloper; } }
         protected override ComboBox LpfFilterCombo { get { return LpfCombo; } }
@@ -51,6 +52,7 @@ namespace ACME
         /// Null for the same reason: the noise level here is a NoiseLevelUpDown, not a combo box.
         /// </summary>
         protected override ComboBox NoiseLevelCombo { get { return null; } }
+        protected override NoiseLevelUpDown NoiseLevelUpDownControl { get { return numNoiseLevel; } }
         #endregion
         protected override Grid DialogViewContainer { get { return DialogMask; } }
         protected override AboutViewBase AboutViewControl { get { return aboutView; } }

@@ -39,6 +39,7 @@ namespace ACME
         protected override ComboBox CurrentAuxLineInCombo { get { return CurrentAuxLineInSource; } }
         protected override ComboBox CultureCombo { get { return CurrentCulture; } }
         protected override ComboBox NoiseLevelCombo { get { return null; } }
+        protected override NoiseLevelUpDown NoiseLevelUpDownControl { get { return numNoiseLevel; } }
         protected override Grid DialogViewContainer { get { return DialogMask; } }
         protected override AboutViewBase AboutViewControl { get { return aboutView; } }
         protected override UpdateViewBase UpdateViewControl { get { return updateView; } }

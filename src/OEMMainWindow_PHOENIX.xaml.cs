@@ -27,6 +27,7 @@ namespace ACME
         /// directly.
         /// </summary>
         protected override ListBox InSourceLabelList { get { return mixView.InputLabelList; } }
+        protected override MixGainViewBase viewMixInoutGain { get { return mixView; } }
         protected override ComboBox HpfFilterCombo { get { return HpfCombo; } }
         protected override ComboBox HpfSloperCombo { get { return HpfSloper; } }
         protected override ComboBox LpfFilterCombo { get { return LpfCombo; } }

@@ -43,6 +43,16 @@ namespace ACME.UIBase
             OpenMenu(((FrameworkElement)sender).ContextMenu, sender);
         }
 
+        protected void ExportAll_Click(object sender, RoutedEventArgs e)
+        {
+            ExportCommand.Execute(null, this);
+        }
+
+        protected void ImportAll_Click(object sender, RoutedEventArgs e)
+        {
+            ImportCommand.Execute(null, this);
+        }
+
         /// <summary>
         /// The button's own menu: its first item resets the current channel, its second every channel.
         /// </summary>
@@ -96,7 +106,7 @@ namespace ACME.UIBase
         }
 
         /// <summary>
-        /// Fills the row's combo with the output types when first opened and binds it to the row's channel.
+        /// Fills the row's combo with the output types when it loads (or first opens) and binds it to the row's channel.
         /// </summary>
         protected void OutputType_DropDownOpened(object sender, EventArgs e)
         {

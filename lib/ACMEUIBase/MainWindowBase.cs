@@ -53,6 +53,7 @@ namespace ACME.UIBase
             ((IComponentConnector)this).InitializeComponent();
             ReConstructBinding();
             OnInitComponentFinished();
+            context.Connected += (s, e) => ReConstructBinding();
         }
 
         protected IContext context { get; }
@@ -86,6 +87,7 @@ namespace ACME.UIBase
         protected virtual ComboBox CurrentAuxLineInCombo { get { return null; } }
         protected virtual ComboBox CultureCombo { get { return null; } }
         protected virtual ComboBox NoiseLevelCombo { get { return null; } }
+        protected virtual NoiseLevelUpDown NoiseLevelUpDownControl { get { return null; } }
         protected virtual Grid DialogViewContainer { get { return null; } }
         protected virtual AboutViewBase AboutViewControl { get { return null; } }
         protected virtual UpdateViewBase UpdateViewControl { get { return null; } }
@@ -139,6 +141,8 @@ namespace ACME.UIBase
                 combo.SourceUpdated += (s, e) => Controller.WriteSettings();
             }
             EQList?.AddHandler(Binding.SourceUpdatedEvent, new EventHandler<DataTransferEventArgs>((s, e) => CommitCurrentChannel()));
+            InOutGainList?.AddHandler(Binding.SourceUpdatedEvent, new EventHandler<DataTransferEventArgs>((s, e) => Controller.WriteSettings()));
+            NoiseLevelUpDownControl?.SourceUpdated += (s, e) => Controller.SDK.SetRawNoiseLevel(Controller.Device, Controller.DeviceData.DataDescription.RawNoiseLevel);
             CurveSelectorControl?.SelectionChanged += (s, e) => ReInitCurveCanvas();
             LockSceneViewControl?.CloseRequested += (s, e) => CheckLock();
             CurveCanvas?.ClipToBounds = true;
@@ -147,7 +151,7 @@ namespace ACME.UIBase
         }
 
         /// <summary>
-        /// Binds the window's controls to the device data the controller holds now.
+        /// Binds the window's controls to the device data the controller holds now; runs again after every connect.
         /// </summary>
         public virtual void ReConstructBinding()
         {
@@ -163,9 +167,11 @@ namespace ACME.UIBase
             BindCombo(DefaultLineInCombo, data.AllowLineInSources, data, "DefaultLineIn", "SrcType", "SrcType");
             BindCombo(CurrentAuxLineInCombo, data.AllowLineInSources, data, "CurrentAuxLineIn", "SrcType", "SrcType");
             BindCombo(CultureCombo, Vm.SupportLang, Vm, "CultureKey", "Key", "DisplayText");
+            NoiseLevelUpDownControl?.SetBinding(FloatUpDown.ValueProperty, new Binding("RawNoiseLevel") { Source = data.DataDescription, NotifyOnSourceUpdated = true });
             if (viewMixInoutGain != null)
             {
                 viewMixInoutGain.context = context;
+                viewMixInoutGain.FillHeader();
             }
             else
             {

@@ -120,6 +120,20 @@ namespace ElriFen.Tests
         }
 
         [Fact]
+        public void RescanTellsTheWindowToBindTheNewData()
+        {
+            var vm = Connect();
+            var before = vm.Context.ActiveDeviceData;
+            object bound = null;
+            vm.Context.Connected += (s, e) => bound = vm.Context.Controller.DeviceData;
+
+            vm.Context.Controller.ReScan();
+
+            Assert.NotSame(before, bound);
+            Assert.Same(vm.Context.ActiveDeviceData, bound);
+        }
+
+        [Fact]
         public void ChannelMissingAfterReconnectFallsBackToTheFirst()
         {
             var vm = Connect("M1212-12");

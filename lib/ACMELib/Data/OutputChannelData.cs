@@ -117,14 +117,6 @@ namespace ACME.Data
         public double Q { get; set; } = 4.32;
 
         /// <summary>
-        /// The band as a list without a template shows it.
-        /// </summary>
-        public override string ToString()
-        {
-            return string.Format("{0} Hz  {1:+0.0;-0.0} dB  Q {2}", Freq, Gain, Q);
-        }
-
-        /// <summary>
         /// Band centres spread evenly on a log scale from 20 Hz to 20 kHz.
         /// </summary>
         public static double[] BandFrequencies(int count)

@@ -29,6 +29,11 @@ namespace ACME.Interface
 
         ConnectDeviceResult ConstructContext(bool connect, string modelName);
 
+        /// <summary>
+        /// Raised after every connect, once the controller and the device data are the new ones.
+        /// </summary>
+        event EventHandler Connected;
+
         void ShowToast(string message, MessageBoxType type);
     }
 }

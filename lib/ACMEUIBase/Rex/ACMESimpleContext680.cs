@@ -37,6 +37,8 @@ namespace ACME.Rex
 
         public Type AllSyncSettingFromType { get; set; }
 
+        public event EventHandler Connected;
+
         /// <summary>
         /// The models this build offers: those starting with the setting's model prefix, or all.
         /// </summary>
@@ -98,6 +100,7 @@ namespace ACME.Rex
             ActiveDeviceData = controller.DeviceData;
             var vm = TopViewModel as MainViewModel;
             vm?.SyncLogicConfig?.SetConfigDefault(vm, ActiveDeviceData.OutCount);
+            Connected?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>
