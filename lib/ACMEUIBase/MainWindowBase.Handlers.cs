@@ -90,7 +90,7 @@ namespace ACME.UIBase
         /// </summary>
         protected void ResetClick(object sender, RoutedEventArgs e)
         {
-            if (new ACME.MessageBox(ResourceText("PROMPT_RESET_FACTORY"), ResourceText("PROMPT_TITLE"), MessageBoxImage.Question, MessageBoxButton.YesNo, this).ShowDialog() == true)
+            if (new ACME.MessageBox("PROMPT_RESET_FACTORY", "PROMPT_TITLE", MessageBoxImage.Question, MessageBoxButton.YesNo, this).ShowDialog() == true)
             {
                 Run(Controller.EnterResetFactoryMode);
             }
