@@ -36,6 +36,17 @@ namespace ElriFen.Tests
         }
 
         [Fact]
+        public void FineTuneSurvivesAReconnect()
+        {
+            var context = Connection.Connect("M1212-8");
+            ((OutputChannelData)context.ActiveDeviceData.OutputChannelDatas[3]).FineTune.SlitC = 12.5;
+            Assert.Equal(FailReason.Success, context.Controller.WriteSettings().Reason);
+
+            var again = Connection.Connect("M1212-8");
+            Assert.Equal(12.5, ((OutputChannelData)again.ActiveDeviceData.OutputChannelDatas[3]).FineTune.SlitC);
+        }
+
+        [Fact]
         public void SceneNeverSavedDoesNotLoad()
         {
             var context = Connection.Connect("M1212-10");

@@ -78,6 +78,7 @@ namespace ACME.Data
             OutputType = source.OutputType;
             Mute = source.Mute;
             Phase = source.Phase;
+            FineTune = source.FineTune;
         }
     }
 

@@ -55,7 +55,7 @@ namespace ACME.ViewModel
 
         public bool IsUIUse { get; set; }
 
-        public int GroupCount { get; set; }
+        public virtual int GroupCount { get; set; }
 
         public int ChannelCount { get; set; }
 
@@ -403,6 +403,17 @@ namespace ACME.ViewModel
     /// </summary>
     public class DelaySyncGroupDefine : SyncGroupViewModel<uint>
     {
+        private int? groupCount;
+
+        /// <summary>
+        /// The count a config sets, or by default 4 groups, 6 when the device has more than 8 outputs.
+        /// </summary>
+        public override int GroupCount
+        {
+            get { return groupCount ?? (Channels.Count() > 8 ? 6 : 4); }
+            set { groupCount = value; }
+        }
+
         public override LinkStatus LinkStatusOf(OutputChannelData channel)
         {
             return channel.DelayLinkStatus;
