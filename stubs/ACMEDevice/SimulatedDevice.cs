@@ -1,5 +1,6 @@
 // Stands in for the DSP hardware: one in-memory device per model, with the memory a real unit keeps
-// (current settings, scenes, manufacturer block, flash, noise level, versions). No hardware is reached.
+// (current settings, scenes, manufacturer block with its noise level, flash). No hardware is reached.
+using System;
 using System.Collections.Generic;
 using ACME.Communicate;
 using ACME.Interface;
@@ -7,13 +8,16 @@ using ACME.Interface;
 namespace ACME.Device
 {
     /// <summary>
-    /// The attached device of the stand-in. Tests set Attached or AttachedModel; a device is attached by default.
+    /// The attached device of the stand-in: the model the environment variable SIMULATED_DEVICE names when the
+    /// program starts, none for "none", M1212-12 when it is unset. Tests set Attached or AttachedModel.
     /// </summary>
     public static class SimulatedDevices
     {
-        public static bool Attached = true;
+        private static readonly string named = Environment.GetEnvironmentVariable("SIMULATED_DEVICE");
 
-        public static string AttachedModel = "M1212-12";
+        public static bool Attached = named != "none";
+
+        public static string AttachedModel = string.IsNullOrEmpty(named) ? "M1212-12" : named;
 
         private static readonly Dictionary<string, SimulatedDevice> devices = new Dictionary<string, SimulatedDevice>();
 
@@ -58,8 +62,6 @@ namespace ACME.Device
         internal byte[] Manufacturer;
 
         internal readonly byte[] Flash = new byte[FlashSize];
-
-        internal int NoiseLevel = -91;
 
         public void Close()
         {

@@ -4,6 +4,7 @@ using System.Linq;
 using ACME.Base;
 using ACME.Data;
 using ACME.Interface;
+using ACME.Rex;
 
 namespace ACME.Device
 {
@@ -49,10 +50,31 @@ namespace ACME.Device
             };
         }
 
+        /// <summary>
+        /// The model's description with the customer, hardware and sensor fields of the manufacturer block,
+        /// read at the offsets of its records; a field never written keeps the model's default.
+        /// </summary>
         public IAudioAttribute ReadDescription(IAudioDevice device)
         {
             var description = ModelDescription(device.Model);
-            description.RawNoiseLevel = ((SimulatedDevice)device).NoiseLevel;
+            var block = ((SimulatedDevice)device).Manufacturer;
+            int noise = 2 * DeviceController.RecordSize + 4, sensors = 3 * DeviceController.RecordSize + 4;
+            description.CustomerPrefix = ByteArrayUtil.GetString(block, 4, 8);
+            description.CustomerIdLow = block[12];
+            description.CustomerIdHigh = block[13];
+            if (block[14] != 0)
+            {
+                description.CustomerModel = ByteArrayUtil.GetString(block, 14, 12);
+            }
+            description.HardwareModel = ByteArrayUtil.GetString(block, 26, 8);
+            if (block[noise] != 0)
+            {
+                description.RawNoiseLevel = -block[noise];
+            }
+            description.TemperatureSensor = block[sensors] == 1;
+            description.VoltageSensor = block[sensors + 1] == 1;
+            description.TemperatureLimit = ByteArrayUtil.GetUShort(block, sensors + 2, true);
+            description.OTGSupportCharge = block[sensors + 4] == 1;
             return description;
         }
 
@@ -113,7 +135,7 @@ namespace ACME.Device
 
         public ErrorEventArgs SetRawNoiseLevel(IAudioDevice device, int level)
         {
-            return Answer(device, d => d.NoiseLevel = level);
+            return Answer(device, d => d.Manufacturer[2 * DeviceController.RecordSize + 4] = (byte)-level);
         }
 
         public ErrorEventArgs UpgradeWrite(IAudioDevice device, int address, byte[] data)

@@ -152,15 +152,24 @@ namespace ElriFen.Tests
         }
 
         [Fact]
-        public void WrittenManufacturerSettingIsExportedWithTheBlock()
+        public void WrittenManufacturerSettingIsExportedAndDescribesTheDeviceAfterAReconnect()
         {
             var context = Connection.Connect("CH16-16");
-            var setting = new ManufactureSetting(context.ActiveDeviceData.DataDescription) { CustomerCode = "ZZ9", CustomerIdLow = 7 };
+            var setting = new ManufactureSetting(context.ActiveDeviceData.DataDescription)
+            {
+                CustomerCode = "ZZ9",
+                CustomerIdLow = 7,
+                CustomerModel = "Road-4",
+                RawNoiseLevel = -80,
+                OTGSupportCharge = true,
+            };
             Assert.Equal(FailReason.Success, context.Controller.WriteManufactorSetting(setting).Reason);
 
             var block = ((List<byte[]>)context.Controller.ExportManufactor(setting).Value)[0];
             Assert.Equal("ZZ9", ByteArrayUtil.GetString(block, 4, 8));
-            Assert.Equal(7, context.ActiveDeviceData.DataDescription.CustomerId);
+            var description = Connection.Connect("CH16-16").ActiveDeviceData.DataDescription;
+            Assert.Equal(("ZZ9", 7, "Road-4", -80, true),
+                (description.CustomerPrefix, description.CustomerId, description.CustomerModel, description.RawNoiseLevel, description.OTGSupportCharge));
         }
 
         [Fact]
