@@ -1,6 +1,7 @@
 // Stands in for the program's update server. From one folder it serves the newest software version of a tag
-// (the highest version among files named <tag>-<version>.exe) with its size, SHA1 and MD5 computed from the
-// file, answers hardware queries "no update" and stores uploaded boot logs as bootlog-<time>.txt.
+// (the highest version among files named <tag>-<version>.exe) and the newest firmware of a device model
+// (<DeviceModel>-<version>.bin, newer than the asked MCUVersion), each with its size, SHA1 and MD5 computed
+// from the file, and stores uploaded boot logs as bootlog-<time>.txt.
 // Usage: UpdateServer <folder> <port> [force]   ("force" marks every update as one that must be taken)
 using System;
 using System.IO;
@@ -72,13 +73,16 @@ namespace UpdateServer
             var response = context.Response;
             string body = new StreamReader(request.InputStream).ReadToEnd();
             byte[] answer;
+            JsonElement asked;
             switch (request.Url.AbsolutePath)
             {
                 case "/software":
-                    answer = Software(JsonDocument.Parse(body).RootElement);
+                    asked = JsonDocument.Parse(body).RootElement;
+                    answer = Newest(asked.GetProperty("TagString").GetString() + "-", ".exe", asked.GetProperty("Version").GetString());
                     break;
                 case "/hardware":
-                    answer = Encoding.UTF8.GetBytes("{\"HasUpdate\":false}");
+                    asked = JsonDocument.Parse(body).RootElement;
+                    answer = Newest(asked.GetProperty("DeviceModel").GetString() + "-", ".bin", asked.GetProperty("MCUVersion").GetString());
                     break;
                 case "/file":
                     answer = File.ReadAllBytes(Path.Combine(folder, Path.GetFileName(request.QueryString["name"])));
@@ -98,12 +102,14 @@ namespace UpdateServer
             response.Close();
         }
 
-        private byte[] Software(JsonElement asked)
+        /// <summary>
+        /// The newest file named prefix + version + extension whose version is above the asked one.
+        /// </summary>
+        private byte[] Newest(string prefix, string extension, string version)
         {
-            string tag = asked.GetProperty("TagString").GetString();
-            var current = Version.Parse(asked.GetProperty("Version").GetString());
-            var newest = Directory.GetFiles(folder, tag + "-*.exe")
-                .Select(f => (File: f, Version: Version.TryParse(Path.GetFileNameWithoutExtension(f).Substring(tag.Length + 1), out var v) ? v : null))
+            var current = Version.Parse(version);
+            var newest = Directory.GetFiles(folder, prefix + "*" + extension)
+                .Select(f => (File: f, Version: Version.TryParse(Path.GetFileNameWithoutExtension(f).Substring(prefix.Length), out var v) ? v : null))
                 .Where(f => f.Version > current)
                 .OrderByDescending(f => f.Version)
                 .FirstOrDefault();

@@ -47,6 +47,19 @@ namespace ElriFen.Tests
         }
 
         [Fact]
+        public void FirmwareNewerThanTheDevicesIsAnUpdate()
+        {
+            var description = Connection.Connect("M1212-12").ActiveDeviceData.DataDescription;
+            File.WriteAllBytes(Path.Combine(folder, description.MajorModelString + "-1.30.0.bin"), new byte[64]);
+
+            var result = UpdateHelper.GetUpdateInfo(new HardwareInfo { DeviceModel = description.MajorModelString, MCUVersion = description.MCUVersion });
+
+            Assert.True(result.HasUpdate);
+            Assert.Equal("1.30.0", result.Version);
+            Assert.Equal(64, result.FileSize);
+        }
+
+        [Fact]
         public async Task DownloadedFileMatchesServerSizeAndSha1()
         {
             info.Version = new Version(1, 0);
