@@ -473,7 +473,7 @@ namespace ACME
             {
                 // The keyword is escaped because it is spliced straight into a DataTable filter
                 // expression.
-                var targetRows = this.resourceLang.Select("Lang_" + this.targetLang.Name + " like '%" + EscapeFilterValue(keyword) + "%'");
+                var targetRows = this.resourceLang.Select("[Lang_" + this.targetLang.Name + "] like '%" + EscapeFilterValue(keyword) + "%'");
                 if (targetRows.Length != 0)
                 {
                     dr = targetRows[0];
