@@ -15,7 +15,8 @@ namespace ACME.UIBase
 
         public SaveSceneView()
         {
-            var save = new Button { Content = ControlUtil.FindText(this, "Scene_Save"), Margin = new Thickness(4) };
+            var save = new Button { Margin = new Thickness(4) };
+            save.SetResourceReference(ContentControl.ContentProperty, "Scene_Save");
             save.Click += (s, e) =>
             {
                 controller.SaveScene(SceneNo, name.Text);
@@ -43,9 +44,10 @@ namespace ACME.UIBase
 
         public LockSceneView()
         {
-            wrong.Text = ControlUtil.FindText(this, "Scene_WrongPassword");
+            wrong.SetResourceReference(TextBlock.TextProperty, "Scene_WrongPassword");
             wrong.SetResourceReference(TextBlock.ForegroundProperty, "ErrorBrush");
-            var unlock = new Button { Content = ControlUtil.FindText(this, "Scene_Unlock"), Margin = new Thickness(4), IsDefault = true };
+            var unlock = new Button { Margin = new Thickness(4), IsDefault = true };
+            unlock.SetResourceReference(ContentControl.ContentProperty, "Scene_Unlock");
             unlock.Click += (s, e) =>
             {
                 if (password.Password == Scene.Password)
