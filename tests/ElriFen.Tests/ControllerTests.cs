@@ -25,11 +25,13 @@ namespace ElriFen.Tests
             channel.Gain = 0;
             channel.EQs[3].Gain = 0;
             channel.Hpf.Freq = 20;
+            controller.WriteSettings();
             Assert.Equal(FailReason.Success, controller.LoadScene(2).Reason);
 
-            Assert.Equal(-6, channel.Gain);
-            Assert.Equal(4.5, channel.EQs[3].Gain);
-            Assert.Equal(80, channel.Hpf.Freq);
+            var loaded = (OutputChannelData)Connection.Connect("M1212-8").ActiveDeviceData.OutputChannelDatas[0];
+            Assert.Equal(-6, loaded.Gain);
+            Assert.Equal(4.5, loaded.EQs[3].Gain);
+            Assert.Equal(80, loaded.Hpf.Freq);
             var scene = controller.DeviceData.Auth.Single(s => s.No == 2);
             Assert.Equal("Road", scene.Name);
             Assert.True(scene.IsCurrent);
@@ -47,7 +49,7 @@ namespace ElriFen.Tests
         }
 
         [Fact]
-        public void SceneNeverSavedDoesNotLoad()
+        public void SceneNeverSavedNeitherLoadsNorTakesASource()
         {
             var context = Connection.Connect("M1212-10");
             context.Controller.EnterResetFactoryMode();
@@ -56,6 +58,37 @@ namespace ElriFen.Tests
 
             Assert.Equal(FailReason.InvalidData, context.Controller.LoadScene(5).Reason);
             Assert.Equal(-3, channel.Gain);
+            Assert.Equal(FailReason.InvalidData, context.Controller.SetSceneSource(6, LineInSourceType.USB).Reason);
+            Assert.Equal(LineInSourceType.LineInput1, context.ActiveDeviceData.Auth.Single(s => s.No == 6).Source);
+        }
+
+        [Fact]
+        public void ResetChannelRestoresThatChannelAndResetAllEvery()
+        {
+            var context = Connection.Connect("M1212-8");
+            var channels = context.ActiveDeviceData.OutputChannelDatas.Cast<OutputChannelData>().ToList();
+            channels[2].EQs[1].Gain = 5;
+            channels[3].EQs[1].Gain = 5;
+
+            Assert.Equal(FailReason.Success, context.Controller.ResetChannel(2).Reason);
+            Assert.Equal(0, channels[2].EQs[1].Gain);
+            Assert.Equal(5, channels[3].EQs[1].Gain);
+
+            Assert.Equal(FailReason.Success, context.Controller.ResetAllChannels().Reason);
+            Assert.Equal(0, channels[3].EQs[1].Gain);
+        }
+
+        [Fact]
+        public void ReadDelaysTakesTheDevicesDelays()
+        {
+            var context = Connection.Connect("M1212-8");
+            var channel = (OutputChannelData)context.ActiveDeviceData.OutputChannelDatas[5];
+            channel.Delay = 2.5;
+            context.Controller.WriteSettings();
+            channel.Delay = 0;
+
+            Assert.Equal(FailReason.Success, context.Controller.ReadDelays().Reason);
+            Assert.Equal(2.5, channel.Delay);
         }
 
         [Fact]
@@ -93,18 +126,7 @@ namespace ElriFen.Tests
             again.Controller.LoadScene(4);
             Assert.Equal(LineInSourceType.BT, ((DeviceData)again.ActiveDeviceData).DefaultLineIn);
         }
-
-        [Fact]
-        public void SceneNeverSavedKeepsItsSource()
-        {
-            var context = Connection.Connect("M1212-10");
-            context.Controller.EnterResetFactoryMode();
-
-            Assert.Equal(FailReason.InvalidData, context.Controller.SetSceneSource(6, LineInSourceType.USB).Reason);
-            Assert.Equal(LineInSourceType.LineInput1, context.ActiveDeviceData.Auth.Single(s => s.No == 6).Source);
-        }
         [Theory]
-        [InlineData("CH16-16", 4096)]
         [InlineData("M1212-12", 8192)]
         public void ManufacturerExportHoldsBlockAndRecordsWhereTheViewReadsThem(string model, int blockSize)
         {

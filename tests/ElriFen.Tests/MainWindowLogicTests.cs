@@ -106,17 +106,21 @@ namespace ElriFen.Tests
         }
 
         [Fact]
-        public void CurrentChannelKeepsItsNumberAcrossReconnect()
+        public void CurrentChannelKeepsItsNumberAcrossReconnectOrFallsBackToTheFirst()
         {
-            var vm = Connect();
-            vm.CurrentChannel = (OutputChannelData)vm.Context.ActiveDeviceData.OutputChannelDatas[3];
+            var vm = Connect("M1212-12");
+            vm.CurrentChannel = (OutputChannelData)vm.Context.ActiveDeviceData.OutputChannelDatas[10];
             var before = vm.CurrentChannel;
 
             vm.Context.ConstructContext(true, null);
             vm.ResetCurrentChannel();
-
             Assert.NotSame(before, vm.CurrentChannel);
-            Assert.Same(vm.Context.ActiveDeviceData.OutputChannelDatas[3], vm.CurrentChannel);
+            Assert.Same(vm.Context.ActiveDeviceData.OutputChannelDatas[10], vm.CurrentChannel);
+
+            SimulatedDevices.AttachedModel = "M1212-6";
+            vm.Context.ConstructContext(true, null);
+            vm.ResetCurrentChannel();
+            Assert.Same(vm.Context.ActiveDeviceData.OutputChannelDatas[0], vm.CurrentChannel);
         }
 
         [Fact]
@@ -131,19 +135,6 @@ namespace ElriFen.Tests
 
             Assert.NotSame(before, bound);
             Assert.Same(vm.Context.ActiveDeviceData, bound);
-        }
-
-        [Fact]
-        public void ChannelMissingAfterReconnectFallsBackToTheFirst()
-        {
-            var vm = Connect("M1212-12");
-            vm.CurrentChannel = (OutputChannelData)vm.Context.ActiveDeviceData.OutputChannelDatas[10];
-
-            SimulatedDevices.AttachedModel = "M1212-6";
-            vm.Context.ConstructContext(true, null);
-            vm.ResetCurrentChannel();
-
-            Assert.Same(vm.Context.ActiveDeviceData.OutputChannelDatas[0], vm.CurrentChannel);
         }
 
         [Fact]

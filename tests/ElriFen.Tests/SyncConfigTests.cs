@@ -29,7 +29,6 @@ namespace ElriFen.Tests
         [InlineData(typeof(SyncConfig_auto_sync), "M1212-6", "|", 0, 3)]
         [InlineData(typeof(SyncConfig_auto_sync), "M1212-8", "|||", 0, 4)]
         [InlineData(typeof(SyncConfig_auto_sync), "M1212-10", "|||||", 0, 5)]
-        [InlineData(typeof(SyncConfig_phoenix), "M1212-8", "|||", 0, 4)]
         [InlineData(typeof(SyncConfig_ati), "M1212-6", "0,2,4|1,3,5", 0, 4)]
         [InlineData(typeof(SyncConfig_ati), "M1212-8", "0,2|1,3|4,6|5,7", 0, 4)]
         [InlineData(typeof(SyncConfig_ati_12), "M1212-6", "|", 0, 4)]

@@ -22,17 +22,17 @@ namespace ElriFen.Tests
         }
 
         [Theory]
-        [InlineData(0)]
-        [InlineData(1)]
-        [InlineData(2)]
-        [InlineData(3)]
-        public void SetChToGroupKeepsListsAndLinkStatusInStep(int kind)
+        [InlineData(0, nameof(OutputChannelData.SyncLinkStatus))]
+        [InlineData(1, nameof(OutputChannelData.SyncLinkStatus))]
+        [InlineData(2, nameof(OutputChannelData.GainLinkStatus))]
+        [InlineData(3, nameof(OutputChannelData.DelayLinkStatus))]
+        public void SetChToGroupKeepsListsAndLinkStatusInStep(int kind, string statusName)
         {
             var vm = (MainViewModel)Connection.Connect("M1212-8").TopViewModel;
             var define = kinds[kind](vm);
             define.GroupCount = 2;
             define.Setup(false, true);
-            var status = define.LinkStatusOf(Channel(vm, 3));
+            var status = (LinkStatus)typeof(OutputChannelData).GetProperty(statusName).GetValue(Channel(vm, 3));
             var others = new[] { Channel(vm, 3).SyncLinkStatus, Channel(vm, 3).GainLinkStatus, Channel(vm, 3).DelayLinkStatus }.Where(s => s != status);
 
             define.SetChToGroup(3, "2");

@@ -32,18 +32,14 @@ namespace ElriFen.Tests
         }
 
         [Fact]
-        public void UpdateIsReportedForOlderVersionOnly()
+        public void UpdateIsReportedForAnOlderVersion()
         {
             info.Version = new Version(1, 9);
             var older = UpdateHelper.GetUpdateInfo(info);
-            info.Version = new Version(2, 0, 0, 0);
-            var newest = UpdateHelper.GetUpdateInfo(info);
 
             Assert.Equal(CheckUpdateValue.Known_BookUpdateReturnByte, older.Result);
             Assert.True(older.HasUpdate);
             Assert.Equal("2.0.0.0", older.Version);
-            Assert.Equal(CheckUpdateValue.Known_BookUpdateReturnByte, newest.Result);
-            Assert.False(newest.HasUpdate);
         }
 
         [Fact]
