@@ -38,15 +38,11 @@ namespace ACME
         {
             g2_lt8 = Sides(6, 2);
             g2_eq8 = Sides(8, 2);
-            g3_eq8 = Sides(6, 2);
-            g3_eq8.Add(new uint[] { 6, 7 });
             g4_eq8 = Sides(8, 4);
             g4_eq8_lr = Pairs(8);
-            g4_gt8 = Sides(12, 4);
             g6_gt8 = Sides(12, 6);
             g6_gt8_ac = Pairs(12);
             g2_eq10_ac = Sides(10, 2);
-            g9_18 = Pairs(18);
         }
 
         /// <summary>
