@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using ACME.Interface;
@@ -19,8 +20,6 @@ namespace ACME.UIBase
         ScrollViewer LogScroll { get; }
 
         ProgressBar Progress { get; }
-
-        object TryFindResource(object resourceKey);
     }
 
     /// <summary>
@@ -110,7 +109,7 @@ namespace ACME.UIBase
 
         public string Text(string key)
         {
-            return view.TryFindResource(key) as string ?? key;
+            return ControlUtil.FindText((FrameworkElement)view, key);
         }
 
         private void Write(byte[] data, int address)

@@ -142,10 +142,22 @@ namespace ACME.UIBase
             }
             EQList?.AddHandler(Binding.SourceUpdatedEvent, new EventHandler<DataTransferEventArgs>((s, e) => CommitCurrentChannel()));
             InOutGainList?.AddHandler(Binding.SourceUpdatedEvent, new EventHandler<DataTransferEventArgs>((s, e) => Controller.WriteSettings()));
-            NoiseLevelUpDownControl?.SourceUpdated += (s, e) => Controller.SDK.SetRawNoiseLevel(Controller.Device, Controller.DeviceData.DataDescription.RawNoiseLevel);
-            CurveSelectorControl?.SelectionChanged += (s, e) => ReInitCurveCanvas();
-            LockSceneViewControl?.CloseRequested += (s, e) => CheckLock();
-            CurveCanvas?.ClipToBounds = true;
+            if (NoiseLevelUpDownControl != null)
+            {
+                NoiseLevelUpDownControl.SourceUpdated += (s, e) => Controller.SDK.SetRawNoiseLevel(Controller.Device, Controller.DeviceData.DataDescription.RawNoiseLevel);
+            }
+            if (CurveSelectorControl != null)
+            {
+                CurveSelectorControl.SelectionChanged += (s, e) => ReInitCurveCanvas();
+            }
+            if (LockSceneViewControl != null)
+            {
+                LockSceneViewControl.CloseRequested += (s, e) => CheckLock();
+            }
+            if (CurveCanvas != null)
+            {
+                CurveCanvas.ClipToBounds = true;
+            }
             LayoutUpdated += (s, e) => AdjustOutChannelWidth();
             CloseDialogView();
         }
@@ -157,7 +169,10 @@ namespace ACME.UIBase
         {
             var data = (DeviceData)Controller.DeviceData;
             Vm.ResetCurrentChannel();
-            ChannelList?.ItemsSource = data.OutputChannelDatas;
+            if (ChannelList != null)
+            {
+                ChannelList.ItemsSource = data.OutputChannelDatas;
+            }
             ChannelList?.SetBinding(Selector.SelectedItemProperty, new Binding("CurrentChannel") { Source = Vm, Mode = BindingMode.TwoWay });
             EQList?.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("CurrentChannel.EQs") { Source = Vm });
             BindCombo(HpfFilterCombo, FilterSetting.Frequencies, Vm, "CurrentChannel.Hpf.Freq");
@@ -173,9 +188,9 @@ namespace ACME.UIBase
                 viewMixInoutGain.context = context;
                 viewMixInoutGain.FillHeader();
             }
-            else
+            else if (InSourceLabelList != null)
             {
-                InSourceLabelList?.ItemsSource = data.InputSources;
+                InSourceLabelList.ItemsSource = data.InputSources;
             }
             mixCells = new[] { "InoutListViewSource", "InoutListViewSource2" }
                 .Select(key => InSourceLabelList?.TryFindResource(key)).OfType<CollectionViewSource>().ToList();
@@ -245,7 +260,7 @@ namespace ACME.UIBase
 
         private string ResourceText(string key)
         {
-            return TryFindResource(key) as string ?? key;
+            return ControlUtil.FindText(this, key);
         }
 
         /// <summary>
@@ -254,7 +269,10 @@ namespace ACME.UIBase
         public void LangChanged()
         {
             FillMenus();
-            DialogTitleTextBlock?.Text = shownView == null ? "" : ResourceText(shownView.TitleKey);
+            if (DialogTitleTextBlock != null)
+            {
+                DialogTitleTextBlock.Text = shownView == null ? "" : ResourceText(shownView.TitleKey);
+            }
             ReInitCurveCanvas();
         }
         #endregion
@@ -302,7 +320,10 @@ namespace ACME.UIBase
         {
             if (e.Parameter is FrameworkElement page)
             {
-                (page.FindName("sceneList") as ItemsControl)?.ItemsSource = Controller.DeviceData.Auth;
+                if (page.FindName("sceneList") is ItemsControl sceneList)
+                {
+                    sceneList.ItemsSource = Controller.DeviceData.Auth;
+                }
             }
             else if (e.Parameter is uint no)
             {
@@ -314,7 +335,10 @@ namespace ACME.UIBase
         {
             if (e.Parameter is uint no)
             {
-                SaveSceneViewControl?.SceneNo = no;
+                if (SaveSceneViewControl != null)
+                {
+                    SaveSceneViewControl.SceneNo = no;
+                }
                 ShowDialogView(SaveSceneViewControl);
             }
         }
@@ -385,14 +409,23 @@ namespace ACME.UIBase
             shownView = view;
             view.CloseRequested += DialogView_CloseRequested;
             view.InitShow(context);
-            DialogTitleTextBlock?.Text = ResourceText(view.TitleKey);
-            ButtonCloseDialog?.Visibility = view == WaitingDialogView ? Visibility.Collapsed : Visibility.Visible;
+            if (DialogTitleTextBlock != null)
+            {
+                DialogTitleTextBlock.Text = ResourceText(view.TitleKey);
+            }
+            if (ButtonCloseDialog != null)
+            {
+                ButtonCloseDialog.Visibility = view == WaitingDialogView ? Visibility.Collapsed : Visibility.Visible;
+            }
             DialogViewContainer.Visibility = Visibility.Visible;
         }
 
         private void CloseDialogView()
         {
-            DialogViewContainer?.Visibility = Visibility.Collapsed;
+            if (DialogViewContainer != null)
+            {
+                DialogViewContainer.Visibility = Visibility.Collapsed;
+            }
             if (shownView != null)
             {
                 shownView.CloseRequested -= DialogView_CloseRequested;
@@ -426,7 +459,10 @@ namespace ACME.UIBase
 
         private void ShowSyncGroups(SyncGroupViewModel<uint> define)
         {
-            SyncGruopViewControl?.VmLocal = define;
+            if (SyncGruopViewControl != null)
+            {
+                SyncGruopViewControl.VmLocal = define;
+            }
             ShowDialogView(SyncGruopViewControl);
         }
 
