@@ -24,5 +24,16 @@ namespace ElriFen.Tests
             Assert.Equal(ConnectDeviceResult.Success, context.ConstructContext(true, null));
             return context;
         }
+
+        /// <summary>
+        /// Connects after putting the device back to its factory settings, for checks that start from the defaults.
+        /// </summary>
+        public static MainViewModel ConnectAtFactorySettings(string model = "M1212-8")
+        {
+            var vm = (MainViewModel)Connect(model).TopViewModel;
+            vm.Context.Controller.EnterResetFactoryMode();
+            vm.ResetCurrentChannel();
+            return vm;
+        }
     }
 }

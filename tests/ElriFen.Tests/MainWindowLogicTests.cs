@@ -13,18 +13,10 @@ namespace ElriFen.Tests
     {
         private const double Width = 600, Height = 300;
 
-        private static MainViewModel Connect(string model = "M1212-8")
-        {
-            var vm = (MainViewModel)Connection.Connect(model).TopViewModel;
-            vm.Context.Controller.EnterResetFactoryMode();
-            vm.ResetCurrentChannel();
-            return vm;
-        }
-
         [Fact]
         public void CurveShowsBoostedBandAndFilterCuts()
         {
-            var channel = Connect().CurrentChannel;
+            var channel = Connection.ConnectAtFactorySettings().CurrentChannel;
             var band = channel.EQs[15];
             band.Gain = 6;
             channel.Hpf.Freq = 100;
@@ -40,7 +32,7 @@ namespace ElriFen.Tests
         [Fact]
         public void ClickPicksNearestPointWithinReachOnly()
         {
-            var channel = Connect().CurrentChannel;
+            var channel = Connection.ConnectAtFactorySettings().CurrentChannel;
             channel.EQs[9].Gain = 5;
             double x = EQCurve.XOf(channel.EQs[9].Freq, Width), y = EQCurve.YOf(5, Height);
 
@@ -53,7 +45,7 @@ namespace ElriFen.Tests
         [Fact]
         public void DraggedBandIsCommittedToDeviceAndLinkedChannel()
         {
-            var vm = Connect();
+            var vm = Connection.ConnectAtFactorySettings();
             vm.SyncGroupVM.GroupCount = 1;
             vm.SyncGroupVM.IncludeEQ = true;
             vm.SyncGroupVM.Setup(false, true);
@@ -108,7 +100,7 @@ namespace ElriFen.Tests
         [Fact]
         public void CurrentChannelKeepsItsNumberAcrossReconnectOrFallsBackToTheFirst()
         {
-            var vm = Connect("M1212-12");
+            var vm = Connection.ConnectAtFactorySettings("M1212-12");
             vm.CurrentChannel = (OutputChannelData)vm.Context.ActiveDeviceData.OutputChannelDatas[10];
             var before = vm.CurrentChannel;
 
@@ -126,7 +118,7 @@ namespace ElriFen.Tests
         [Fact]
         public void RescanTellsTheWindowToBindTheNewData()
         {
-            var vm = Connect();
+            var vm = Connection.ConnectAtFactorySettings();
             var before = vm.Context.ActiveDeviceData;
             object bound = null;
             vm.Context.Connected += (s, e) => bound = vm.Context.Controller.DeviceData;
@@ -140,7 +132,7 @@ namespace ElriFen.Tests
         [Fact]
         public void LoadedSceneWithPasswordLocksUntilUnlocked()
         {
-            var vm = Connect();
+            var vm = Connection.ConnectAtFactorySettings();
             var controller = vm.Context.Controller;
             var scene = controller.DeviceData.Auth.Single(s => s.No == 3);
             scene.Password = "1234";
@@ -162,7 +154,7 @@ namespace ElriFen.Tests
         [Fact]
         public void MixViewKeepsTheCellsOfTheCurrentOutput()
         {
-            var vm = Connect();
+            var vm = Connection.ConnectAtFactorySettings();
             vm.CurrentChannel = (OutputChannelData)vm.Context.ActiveDeviceData.OutputChannelDatas[2];
             var data = (DeviceData)vm.Context.ActiveDeviceData;
 

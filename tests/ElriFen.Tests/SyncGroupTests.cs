@@ -28,7 +28,7 @@ namespace ElriFen.Tests
         [InlineData(3, nameof(OutputChannelData.DelayLinkStatus))]
         public void SetChToGroupKeepsListsAndLinkStatusInStep(int kind, string statusName)
         {
-            var vm = (MainViewModel)Connection.Connect("M1212-8").TopViewModel;
+            var vm = Connection.ConnectAtFactorySettings("M1212-8");
             var define = kinds[kind](vm);
             define.GroupCount = 2;
             define.Setup(false, true);
@@ -60,7 +60,7 @@ namespace ElriFen.Tests
         [Fact]
         public void SetupTakesDefaultLayoutAndPairsNeighbours()
         {
-            var vm = (MainViewModel)Connection.Connect("M1212-6").TopViewModel;
+            var vm = Connection.ConnectAtFactorySettings("M1212-6");
             vm.SyncGroupVM.GroupCount = 2;
             vm.SyncGroupVM.DefaultGroupSetting = new System.Collections.Generic.List<uint[]> { new uint[] { 4, 2, 9 } };
             vm.SyncGroupVM.Setup(true, true);
@@ -78,7 +78,7 @@ namespace ElriFen.Tests
         [Fact]
         public void StartCopiesOnlyWhatTheDefineIncludes()
         {
-            var vm = (MainViewModel)Connection.Connect("M1212-8").TopViewModel;
+            var vm = Connection.ConnectAtFactorySettings("M1212-8");
             var define = vm.SyncGroupVM;
             define.GroupCount = 1;
             define.Setup(false, true);
@@ -108,7 +108,7 @@ namespace ElriFen.Tests
         [Fact]
         public void RelatePolicyLinksWithoutCopying()
         {
-            var vm = (MainViewModel)Connection.Connect("M1212-8").TopViewModel;
+            var vm = Connection.ConnectAtFactorySettings("M1212-8");
             var define = vm.SyncGainGroupVM;
             define.GroupCount = 1;
             define.Setup(false, true);
@@ -130,7 +130,7 @@ namespace ElriFen.Tests
         [Fact]
         public void StopEndsLinkingSoEditsStayOnTheirChannel()
         {
-            var vm = (MainViewModel)Connection.Connect("M1212-8").TopViewModel;
+            var vm = Connection.ConnectAtFactorySettings("M1212-8");
             var define = vm.SyncDelayGroupVM;
             define.GroupCount = 1;
             define.Setup(false, true);
