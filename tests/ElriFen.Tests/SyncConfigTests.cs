@@ -75,11 +75,13 @@ namespace ElriFen.Tests
             var context = Connection.Connect("M1212-8", new SyncConfig_default_12());
             var vm = (MainViewModel)context.TopViewModel;
             vm.SyncGroupVM.SetChToGroup(0, "1");
-            var channel = (OutputChannelData)context.ActiveDeviceData.OutputChannelDatas[0];
 
             context.InitContext(true);
             context.ConstructContext(true, null);
             Assert.Equal("0|||", Layout(vm.SyncGroupVM));
+            var channel = (OutputChannelData)context.ActiveDeviceData.OutputChannelDatas[0];
+            Assert.True(channel.SyncLinkStatus.Linking);
+            Assert.Equal("1", channel.SyncLinkStatus.LinkingGroup);
 
             SimulatedDevices.AttachedModel = "M1212-10";
             context.InitContext(false);

@@ -92,6 +92,14 @@ namespace ACME.Data
         public bool Linking { get; set; }
 
         public string LinkingGroup { get; set; } = "";
+
+        public void Assign(LinkStatus source)
+        {
+            Active = source.Active;
+            Affected = source.Affected;
+            Linking = source.Linking;
+            LinkingGroup = source.LinkingGroup;
+        }
     }
 
     [AddINotifyPropertyChangedInterface]

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using ACME.Base;
 using ACME.Data;
+using ACME.Interface;
 using PropertyChanged;
 
 namespace ACME.ViewModel
@@ -232,6 +233,27 @@ namespace ACME.ViewModel
             foreach (var channel in Channels.Where(c => c != source && LinkStatusOf(c).Linking && LinkStatusOf(c).LinkingGroup == status.LinkingGroup))
             {
                 CopyParts(channel, source);
+            }
+        }
+
+        /// <summary>
+        /// After a reconnect, each channel a group still holds takes the link state the channel of the same number had
+        /// in that group before it.
+        /// </summary>
+        public void KeepLinkStates(IDeviceData before)
+        {
+            var old = before.OutputChannelDatas.OfType<OutputChannelData>().ToList();
+            foreach (var define in Defines)
+            {
+                foreach (var item in define.Items)
+                {
+                    var was = old.FirstOrDefault(c => c.OutputChannelNo == item.ChNo);
+                    var channel = Channels.FirstOrDefault(c => c.OutputChannelNo == item.ChNo);
+                    if (was != null && channel != null && LinkStatusOf(was).LinkingGroup == define.Key)
+                    {
+                        LinkStatusOf(channel).Assign(LinkStatusOf(was));
+                    }
+                }
             }
         }
 

@@ -95,11 +95,19 @@ namespace ACME.Rex
 
         private void Activate(IController controller, IAudioDevice device)
         {
+            var before = ActiveDeviceData;
             Controller = controller;
             ActiveDevice = device;
             ActiveDeviceData = controller.DeviceData;
             var vm = TopViewModel as MainViewModel;
             vm?.SyncLogicConfig?.SetConfigDefault(vm, ActiveDeviceData.OutCount);
+            if (vm != null && before != null)
+            {
+                vm.SyncGroupVM.KeepLinkStates(before);
+                vm.SyncPairGroupVM.KeepLinkStates(before);
+                vm.SyncGainGroupVM.KeepLinkStates(before);
+                vm.SyncDelayGroupVM.KeepLinkStates(before);
+            }
             Connected?.Invoke(this, EventArgs.Empty);
         }
 
