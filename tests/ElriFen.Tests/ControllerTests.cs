@@ -96,6 +96,7 @@ namespace ElriFen.Tests
         {
             var context = Connection.Connect("M1212-8");
             var controller = (ACME.Rex.DeviceController)context.Controller;
+            ((DeviceData)context.ActiveDeviceData).DefaultLineIn = LineInSourceType.SPDIF;
             controller.SaveScene(1, "City");
             var path = Path.GetTempFileName();
             controller.AppVersion = new Version(9, 0);
@@ -108,6 +109,7 @@ namespace ElriFen.Tests
             controller.AppVersion = new Version(9, 1);
             Assert.Equal(FailReason.Success, controller.ImportScenes(path, 3).Reason);
             Assert.Equal("City", controller.DeviceData.Auth.Single(s => s.No == 3).Name);
+            Assert.Equal(LineInSourceType.SPDIF, controller.DeviceData.Auth.Single(s => s.No == 3).Source);
             File.Delete(path);
         }
 

@@ -271,6 +271,7 @@ namespace ACME.Rex
                 }
                 scene.Name = entry.Settings.Name ?? "";
                 scene.Password = entry.Settings.Password;
+                scene.Source = entry.Settings.DefaultLineIn;
             }
             return Success(entries.Count);
         }
