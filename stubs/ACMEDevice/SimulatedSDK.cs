@@ -51,8 +51,8 @@ namespace ACME.Device
         }
 
         /// <summary>
-        /// The model's description with the customer, hardware and sensor fields of the manufacturer block,
-        /// read at the offsets of its records; a field never written keeps the model's default.
+        /// The model's description with the customer, hardware, show-less-EQ, input-config and sensor fields of the
+        /// manufacturer block, read at the offsets of its records; a field never written keeps the model's default.
         /// </summary>
         public IAudioAttribute ReadDescription(IAudioDevice device)
         {
@@ -67,6 +67,8 @@ namespace ACME.Device
                 description.CustomerModel = ByteArrayUtil.GetString(block, 14, 12);
             }
             description.HardwareModel = ByteArrayUtil.GetString(block, 26, 8);
+            description.EnableShowLessEQ = block[58] == 1;
+            description.EnableConfigInputTypeByUser = block[59];
             if (block[noise] != 0)
             {
                 description.RawNoiseLevel = -block[noise];

@@ -186,14 +186,19 @@ namespace ElriFen.Tests
                 CustomerModel = "Road-4",
                 RawNoiseLevel = -80,
                 OTGSupportCharge = true,
+                BTDefaultVol = 20,
+                EnableShowLessEQ = true,
+                EnableConfigInputTypeByUser = 1,
             };
             Assert.Equal(FailReason.Success, context.Controller.WriteManufactorSetting(setting).Reason);
 
             var block = ((List<byte[]>)context.Controller.ExportManufactor(setting).Value)[0];
             Assert.Equal("ZZ9", ByteArrayUtil.GetString(block, 4, 8));
-            var description = Connection.Connect("CH16-16").ActiveDeviceData.DataDescription;
+            var data = Connection.Connect("CH16-16").ActiveDeviceData;
+            var description = data.DataDescription;
             Assert.Equal(("ZZ9", 7, "Road-4", -80, true),
                 (description.CustomerPrefix, description.CustomerId, description.CustomerModel, description.RawNoiseLevel, description.OTGSupportCharge));
+            Assert.Equal((20, true, 1), (data.BTDefaultVol, description.EnableShowLessEQ, description.EnableConfigInputTypeByUser));
         }
 
         [Fact]

@@ -103,7 +103,6 @@ namespace ACME.Data
                 Outputs = Outputs.ToList(),
                 InputSources = InputSources,
                 MixGains = MixGains,
-                BTDefaultVol = BTDefaultVol,
                 DefaultLineIn = DefaultLineIn,
                 CurrentAuxLineIn = CurrentAuxLineIn,
                 SuperBass = SuperBass,
@@ -144,7 +143,6 @@ namespace ACME.Data
                     cell.Gain = gain.Gain;
                 }
             }
-            BTDefaultVol = settings.BTDefaultVol;
             DefaultLineIn = settings.DefaultLineIn;
             CurrentAuxLineIn = settings.CurrentAuxLineIn;
             SuperBass = settings.SuperBass;
@@ -163,8 +161,6 @@ namespace ACME.Data
         public List<InputSource> InputSources { get; set; } = new List<InputSource>();
 
         public List<MixGain> MixGains { get; set; } = new List<MixGain>();
-
-        public byte BTDefaultVol { get; set; }
 
         public LineInSourceType DefaultLineIn { get; set; }
 

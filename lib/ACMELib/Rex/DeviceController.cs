@@ -78,6 +78,12 @@ namespace ACME.Rex
             {
                 data.LoadSettings(stored);
             }
+            // The BT default volume is a factory field: byte 57 of the manufacturer block's first record.
+            var manufacturer = SDK.ReadManufacturer(Device);
+            if (manufacturer.Reason == FailReason.Success)
+            {
+                data.BTDefaultVol = ((byte[])manufacturer.Value)[57];
+            }
             foreach (var scene in data.Auth)
             {
                 var sceneSettings = StoredScene(scene.No);
