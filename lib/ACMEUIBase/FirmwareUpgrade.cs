@@ -80,7 +80,7 @@ namespace ACME.UIBase
         }
 
         /// <summary>
-        /// Writes a .pnv2 image saved from flash back where it was read, by the layout of the last .bin.
+        /// Writes a .pnv2 image saved from flash back where it was read, by the layout of the last .bin and the image's size.
         /// </summary>
         public void WriteSaved()
         {
@@ -92,7 +92,10 @@ namespace ACME.UIBase
             var dialog = new OpenFileDialog { Filter = "pnv2-files (*.pnv2)|*.pnv2" };
             if (dialog.ShowDialog() == true)
             {
-                Write(File.ReadAllBytes(dialog.FileName), LastBinMoreChannel.Value ? 0x62000 : 0x6C000);
+                var data = File.ReadAllBytes(dialog.FileName);
+                int block = LastBinMoreChannel.Value ? 0x2000 : 0x1000, region = LastBinMoreChannel.Value ? 0x62000 : 0x6C000;
+                // A single block is a saved EQ-8 block, the region's third; anything longer is the whole region.
+                Write(data, data.Length == block ? region + 2 * block : region);
             }
         }
 
