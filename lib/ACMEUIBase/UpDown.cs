@@ -35,6 +35,8 @@ namespace ACME.UIBase
                     TakeText();
                 }
             };
+            // A value that stays at the default raises no change, so the box shows it from the start.
+            text.Text = Show(Value);
             var buttons = new UniformGrid { Columns = 1, Children = { up, down } };
             DockPanel.SetDock(buttons, Dock.Right);
             Content = new DockPanel { Children = { buttons, text } };
