@@ -367,7 +367,7 @@ namespace ACME.UIBase
 
         /// <summary>
         /// Runs a device operation off the window's thread behind the waiting view, then shows a failure
-        /// and brings the menus, the lock and the curve up to date.
+        /// and brings the menus, the lock, the curve and the mix view up to date.
         /// </summary>
         private async void Run(Func<ErrorEventArgs> operation)
         {
@@ -388,6 +388,7 @@ namespace ACME.UIBase
             RefreshMenusHighLight(Vm.CurrentScene?.No ?? 0);
             CheckLock();
             ReInitCurveCanvas();
+            viewMixInoutGain?.FillHeader();
         }
         #endregion
 
@@ -431,6 +432,9 @@ namespace ACME.UIBase
                 shownView.CloseRequested -= DialogView_CloseRequested;
                 shownView.ClearContext();
                 shownView = null;
+                // A view may have changed the channels and mix in place, as the factory view's reset does.
+                ReInitCurveCanvas();
+                viewMixInoutGain?.FillHeader();
             }
         }
 
