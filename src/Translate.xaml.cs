@@ -15,6 +15,7 @@ using System.ComponentModel;
 using System.Collections.Generic;
 using ACME.ViewModel;
 using ElriFen;
+using Microsoft.International.Converters.TraditionalChineseToSimplifiedConverter;
 
 namespace ACME
 {
@@ -163,6 +164,13 @@ namespace ACME
         /// </summary>
         public SortedDictionary<string, string> GetDictionary(string cultureKey = "zh-CHS")
         {
+            // The program shows zh-CHT as the Simplified texts converted to Traditional (Language_Config),
+            // so the editor reads it the same way.
+            bool convert = cultureKey == "zh-CHT";
+            if (convert)
+            {
+                cultureKey = "zh-CHS";
+            }
             string cnXamlPath = "/ACMEUIBase;component/Language/" + cultureKey + ".xaml";
             string twXamlPath = "/SOLDELOR;component/Language/" + cultureKey + ".xaml";
             Dictionary<string, string> temp = LoadResourceDictionary(cnXamlPath);
@@ -175,6 +183,13 @@ namespace ACME
             foreach (string key in temp1.Keys)
             {
                 result[key] = temp1[key];
+            }
+            if (convert)
+            {
+                foreach (string key in result.Keys.ToList())
+                {
+                    result[key] = ChineseConverter.Convert(result[key], ChineseConversionDirection.SimplifiedToTraditional);
+                }
             }
             return result;
         }
