@@ -75,17 +75,17 @@ namespace ElriFen.Tests
             var context = Connection.Connect("M1212-8", new SyncConfig_default_12());
             var vm = (MainViewModel)context.TopViewModel;
             vm.SyncGroupVM.SetChToGroup(0, "1");
+            vm.SyncGroupVM.SetChToGroup(1, "1");
 
             context.InitContext(true);
             context.ConstructContext(true, null);
-            Assert.Equal("0|||", Layout(vm.SyncGroupVM));
+            Assert.Equal("0,1|||", Layout(vm.SyncGroupVM));
             var channel = (OutputChannelData)context.ActiveDeviceData.OutputChannelDatas[0];
             Assert.True(channel.SyncLinkStatus.Linking);
             Assert.Equal("1", channel.SyncLinkStatus.LinkingGroup);
 
             SimulatedDevices.AttachedModel = "M1212-10";
-            context.InitContext(false);
-            context.ConstructContext(true, null);
+            context.Controller.ReScan();
             Assert.Equal("|||||", Layout(vm.SyncGroupVM));
             Assert.All(context.ActiveDeviceData.OutputChannelDatas.Cast<OutputChannelData>(), c => Assert.False(c.SyncLinkStatus.Linking));
         }

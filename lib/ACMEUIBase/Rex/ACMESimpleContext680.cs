@@ -104,7 +104,6 @@ namespace ACME.Rex
             if (vm != null && before != null)
             {
                 vm.SyncGroupVM.KeepLinkStates(before);
-                vm.SyncPairGroupVM.KeepLinkStates(before);
                 vm.SyncGainGroupVM.KeepLinkStates(before);
                 vm.SyncDelayGroupVM.KeepLinkStates(before);
             }
