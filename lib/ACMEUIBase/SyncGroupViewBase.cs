@@ -37,6 +37,7 @@ namespace ACME.UIBase
 
         protected void Default_Button_Click(object sender, RoutedEventArgs e)
         {
+            VmLocal.StopLinking();
             VmLocal.Setup(true, true);
         }
     }
