@@ -340,10 +340,10 @@ namespace ACME
                             this.Vm.RawNoiseLevel = -91;
                         }
 
-                        if (v >= new Version(6, 5))
+                        if (v >= new Version(6, 6))
                         {
-                            // Sensor fields come from the third 0x40 record. The temperature limit
-                            // is read as a ushort with the flag set to true.
+                            // Sensor fields come from the fourth 0x40 record, which only 6.6 files
+                            // carry. The temperature limit is read as a ushort with the flag set to true.
                             offset += 0x40;
                             this.Vm.TemperatureSensor = buffer[offset + 4] == 1;
                             this.Vm.VoltageSensor = buffer[offset + 5] == 1;
