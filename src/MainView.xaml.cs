@@ -482,16 +482,16 @@ namespace ACME
             // the displayed text is already in the current language.
             object objInfo = tbSelected.ReadLocalValue(TextBlock.TextProperty);
             Type types = objInfo.GetType();
-            // Only a local value whose type is named ParentBinding has its binding read by
+            // Only a local value whose type is named BindingExpression has its binding read by
             // reflection; anything else falls through to the plain Text lookup.
-            if (types.Name == "ParentBinding")
+            if (types.Name == "BindingExpression")
             {
-                object objBinding = types.InvokeMember("ParentBinding", BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod, null, objInfo, null);
+                object objBinding = types.InvokeMember("ParentBinding", BindingFlags.Public | BindingFlags.Instance | BindingFlags.GetProperty, null, objInfo, null);
                 Console.WriteLine(objBinding);
 
                 if (this.tForm != null)
                 {
-                    this.tForm.FindAKeyword(objBinding.ToString());
+                    this.tForm.FindAKeyword(((System.Windows.Data.Binding)objBinding).Path?.Path ?? tbSelected.Text);
                 }
                 return;
             }

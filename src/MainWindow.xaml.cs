@@ -139,7 +139,7 @@ namespace ACME
                 {
                     // The label inside a PropertyGrid row comes from the item's Content, read by
                     // reflection, instead of from the displayed text.
-                    object temp = type.InvokeMember("Content", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.InvokeMethod,
+                    object temp = type.InvokeMember("Content", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.GetProperty,
                                      null, o, null);
                     Console.WriteLine(temp);
 
