@@ -323,8 +323,9 @@ namespace ACME
                 {
                     foreach (KeyValuePair<string, string> kvp in this.LoadResourceDictionary(path, false))
                     {
-                        // Overrides for keys the built-in dictionary lacks are ignored.
-                        if (!this.allLang[ln.Name].ContainsKey(kvp.Key)) continue;
+                        // An override for a key the built-in dictionary lacks gets an item with an
+                        // empty original value, as a cell edit of such a key does.
+                        if (!this.allLang[ln.Name].ContainsKey(kvp.Key)) this.allLang[ln.Name][kvp.Key] = new DictionaryItem() { Key = kvp.Key, Culture = ln.Name, OrigValue = "" };
                         var data = this.allLang[ln.Name][kvp.Key];
                         string value;
                         // Setting OldValue along with CurrentValue marks the loaded override as
@@ -419,10 +420,10 @@ namespace ACME
                 if (ln == this.TargetLang)
                 {
                     // Only entries differing from the built-in wording are written; the file is
-                    // rebuilt from scratch each time, so an override reverted to the original
-                    // drops out of it.
+                    // rebuilt from scratch each time, also when unsaved edits leave it empty, so an
+                    // override reverted to the original drops out of it.
                     var changedList = this.allLang[ln.Name].Where(x => x.Value.DiffFromOrig == true).ToList();
-                    if (changedList.Count > 0)
+                    if (changedList.Count > 0 || this.HasDirtyValue())
                     {
                         string path = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location) + @"\" + ln.Name + ".xaml";
                         var settings = new XmlWriterSettings();
@@ -460,8 +461,8 @@ namespace ACME
                         if (success)
                         {
                             // Only after a successful write are edits marked saved by copying
-                            // CurrentValue into OldValue.
-                            foreach (var item in changedList)
+                            // CurrentValue into OldValue, reverted ones included.
+                            foreach (var item in this.allLang[ln.Name])
                             {
                                 item.Value.OldValue = item.Value.CurrentValue;
                             }
@@ -596,10 +597,10 @@ namespace ACME
                 else
                 {
                     var changedKey = this.TargetLang;
-                    // The list is copied before writing so the OldValue updates below run over a
-                    // fixed snapshot.
+                    // The list is copied before writing, so the file is written from a fixed
+                    // snapshot.
                     var changedList = new List<KeyValuePair<string, DictionaryItem>>(this.allLang[changedKey.Name].Where(x => x.Value.DiffFromOrig == true));
-                    if (changedList.Count > 0)
+                    if (changedList.Count > 0 || this.HasDirtyValue())
                     {
                         string path = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location) + @"\" + changedKey.Name + ".xaml";
                         var settings = new XmlWriterSettings();
@@ -630,14 +631,14 @@ namespace ACME
                             new MessageBox("File saving failed. Please check you don't have this file open in other program.", "Error", MessageBoxImage.Error, MessageBoxButton.OK).ShowDialog();
                             return SaveResult.Error;
                         }
-                        foreach (var item in changedList)
+                        foreach (var item in this.allLang[changedKey.Name])
                         {
                             item.Value.OldValue = item.Value.CurrentValue;
                         }
                         new MessageBox("File saved successfully.", "ACME: Saved", MessageBoxImage.Asterisk, MessageBoxButton.OK).ShowDialog();
                     }
-                    // Yes is also returned when nothing differs from the built-in wording, in
-                    // which case no file is written.
+                    // With every edit reverted to the built-in wording the file is rewritten
+                    // empty, so no stale override is loaded again.
                     return SaveResult.Yes;
                 }
             }
