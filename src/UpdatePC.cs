@@ -141,7 +141,11 @@ namespace ACME
                         {
                             File.Move(_info.FullPath, destFullPath);
                         }
-                        catch { }
+                        catch (Exception ex)
+                        {
+                            message.Text = ex.Message;
+                            return;
+                        }
 
                         // 将下载的文件复制为ACME.exe
                         File.Copy(originalFullPath, _info.FullPath ?? "");
@@ -151,8 +155,9 @@ namespace ACME
                     _success = true;
                     btnUpdate.Content = this.TryFindResource("strFinish").ToString();
                 }
-                catch
+                catch (Exception ex)
                 {
+                    message.Text = ex.Message;
                 }
                 finally
                 {
