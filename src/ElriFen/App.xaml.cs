@@ -436,6 +436,7 @@ namespace ElriFen
                 LogBootInfo(BootStepPrefix + FindLocaleString("SYS_INIT_CONTEXT"));
                 connectResult = context.ConstructContext(true, modelName);
             };
+            connectWorker.RunWorkerCompleted += (s, args) => { if (args.Error != null) logger.Error(args.Error, args.Error.Message); };
 
             try
             {
@@ -547,7 +548,7 @@ namespace ElriFen
                     catch
                     {
                     }
-                    throw createException.InnerException;
+                    throw createException.InnerException ?? createException;
                 }
 
                 MainWindow = main_window as MainWindowBase;
@@ -576,7 +577,7 @@ namespace ElriFen
             }
 
             bool mBootCompleted = false;
-            if (MainWindow == null)
+            if (!(MainWindow is MainWindowBase))
             {
                 ShowBootStatus("ERR_UI_CLOSED", 100);
                 logger.Error("MainWindow is null");
@@ -601,7 +602,7 @@ namespace ElriFen
 
             if (mBootCompleted)
             {
-                NLog.LogManager.Configuration.RemoveTarget("bootlog");
+                NLog.LogManager.Configuration.RemoveTarget("asyncbootlog");
                 mBootWindow.Closing += (s, args) => { args.Cancel = true; mBootWindow.Hide(); };
                 mBootWindow.Hide();
             }
