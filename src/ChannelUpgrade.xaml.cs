@@ -83,7 +83,7 @@ namespace ACME
                         Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new Action(delegate { }));
                                            
                         // On a null result or any reason other than Success, no file is created or
-                        // overwritten, and no message beyond the two progress lines is logged.
+                        // overwritten, and the failed read is logged.
                         if(data != null && data.Reason == FailReason.Success)
                         {
                             // FileMode.Create truncates an existing file, so a shorter image
@@ -107,6 +107,10 @@ namespace ACME
                                     }
                                 }
                             }
+                        }
+                        else
+                        {
+                            this.ShowLog("Read flash image failed" + (data != null ? ": " + data.Reason : ""));
                         }
                     }
                     catch (Exception err)
@@ -166,6 +170,10 @@ namespace ACME
                                     }
                                 }
                             }
+                        }
+                        else
+                        {
+                            this.ShowLog("Read flash image failed" + (data != null ? ": " + data.Reason : ""));
                         }
                     }
                     catch (Exception err)
