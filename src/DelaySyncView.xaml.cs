@@ -34,9 +34,10 @@ namespace ACME
 
             // 지연 그룹을 초기화 한다.
             int Count = Vm.SyncDelayGroupVM.GroupCount;
-            // A list already holding Count entries is left as is; otherwise it is rebuilt as
-            // "1".."Count" plus the release entry, e.g. Count 3 gives 1, 2, 3, 해제.
-            if (Count == Vm.DelayGroupList.Count) return;
+            // A list already holding Count entries plus the release entry is left as is;
+            // otherwise it is rebuilt as "1".."Count" plus the release entry, e.g. Count 3 gives
+            // 1, 2, 3, 해제.
+            if (Count + 1 == Vm.DelayGroupList.Count) return;
 
             Vm.DelayGroupList.Clear();
             for (int i = 1; i <= Count + 1; i++)

@@ -65,10 +65,11 @@ namespace ACME
             }
             app.LogBootInfo("Supported languages: " + String.Join(", ", mainView.SupportLang.Select(p => p.DisplayText)));
 
-            // With a fixed language the OS culture is ignored entirely.
+            // With a fixed language the OS culture is ignored entirely, and the single supported
+            // entry, English for an unknown fixed language, is the initial language.
             if (!StringUtil.IsNullOrEmpty(BuildProperties.FixLanguage))
             {
-                InitLanguage = BuildProperties.FixLanguage;
+                InitLanguage = mainView.SupportLang[0].Name;
                 return;
             }
 

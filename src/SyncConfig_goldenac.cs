@@ -136,13 +136,13 @@ namespace ACME
             }
 
             delayGroupDef = (ViewModel.DelaySyncGroupDefine)mainVm.SyncDelayGroupVM;
-            if (delayGroupDef.GroupCount != delayGroupDef.GroupCount
+            if (delayGroupDef.GroupCount != delayGroupDef.Defines.Count
                 || delayGroupDef.Defines.Count == 0
                 || !delayGroupDef.AutoActive
                 || delayGroupDef.ChannelCount != channelCount)
             {
-                // Delay groups are rebuilt when none exist, auto-activation is off, or the channel
-                // count changed since the last build.
+                // Delay groups are rebuilt when none exist, auto-activation is off, or the group
+                // or channel count changed since the last build.
                 delayGroupDef.Setup(false, true);
                 delayGroupDef.ChannelCount = (int)channelCount;
                 allOutputHandlers = mainVm.Context.ActiveDeviceData.OutputChannelDatas;
