@@ -38,9 +38,9 @@ namespace ACME
             // Devices with more than 8 outputs get groups 1 to 6, others 1 to 4; LINK is always
             // appended last, so a 6-group list holds 7 entries.
             uint groupCount = ctx.ActiveDeviceData.OutCount > 8 ? 6u : 4u;
-            // The count includes LINK, so a 4-group list (5 entries) is never equal to 4 or 6 and
-            // is rebuilt on every show.
-            if (groupCount != Vm.DelayGroupList.Count)
+            // The count includes LINK, so a list of 4 groups holds 5 entries and is rebuilt only
+            // when the group count changes.
+            if (groupCount + 1 != Vm.DelayGroupList.Count)
             {
                 Vm.DelayGroupList.Clear();
                 for (uint i = 1; i <= groupCount; i++)
