@@ -28,8 +28,8 @@ namespace ACME
             app = Application.Current as ElriFen.App;
             app.LogBootInfo("Initialize language configuration.");
 
-            var mainView = app.FindResource("MainViewModel") as ViewModel.MainViewModel;
-            if (mainView == null)
+            var mainViewModel = app.FindResource("MainViewModel") as ViewModel.MainViewModel;
+            if (mainViewModel == null)
             {
                 app.FatalExit("MainViewModel Error!");  // Exit ACME for the init state must be ACME
                 return;
@@ -45,7 +45,7 @@ namespace ACME
             {
                 foreach (ACME.ViewModel.KeyNamePair localeItem in localesList)
                 {
-                    mainView.SupportLang.Add(localeItem);
+                    mainViewModel.SupportLang.Add(localeItem);
                 }
             }
             else
@@ -56,20 +56,20 @@ namespace ACME
                     app.LogBootInfo("str_Err_No_Language " + BuildProperties.FixLanguage + " CommonStrings.Err_No_Language", LogLevel.Error);
                     // An unknown fixed language still leaves exactly one entry, English, so
                     // SupportLang is never empty.
-                    mainView.SupportLang.Add(new ACME.ViewModel.KeyNamePair { Key = "key_Pu_2", Name = "en", DisplayText = CommonStrings.Pu_2 });
+                    mainViewModel.SupportLang.Add(new ACME.ViewModel.KeyNamePair { Key = "key_Pu_2", Name = "en", DisplayText = CommonStrings.Pu_2 });
                 }
                 else
                 {
-                    mainView.SupportLang.Add(pair);
+                    mainViewModel.SupportLang.Add(pair);
                 }
             }
-            app.LogBootInfo("Supported languages: " + String.Join(", ", mainView.SupportLang.Select(p => p.DisplayText)));
+            app.LogBootInfo("Supported languages: " + String.Join(", ", mainViewModel.SupportLang.Select(p => p.DisplayText)));
 
             // With a fixed language the OS culture is ignored entirely, and the single supported
             // entry, English for an unknown fixed language, is the initial language.
             if (!StringUtil.IsNullOrEmpty(BuildProperties.FixLanguage))
             {
-                InitLanguage = mainView.SupportLang[0].Name;
+                InitLanguage = mainViewModel.SupportLang[0].Name;
                 return;
             }
 
@@ -119,25 +119,25 @@ namespace ACME
                 lang = this.getLang(culture, InitLanguage);
             }
 
-            var mainView = app.FindResource("MainViewModel") as ViewModel.MainViewModel;
-            if (mainView == null)
+            var mainViewModel = app.FindResource("MainViewModel") as ViewModel.MainViewModel;
+            if (mainViewModel == null)
             {
                 return;
             }
             // Falls back to the initial language when the chosen one is not in SupportLang, which
             // happens when only a fixed language was added.
-            ACME.ViewModel.KeyNamePair pair = mainView.SupportLang.FirstOrDefault(p => p.Name == lang);
+            ACME.ViewModel.KeyNamePair pair = mainViewModel.SupportLang.FirstOrDefault(p => p.Name == lang);
             if (pair == null)
             {
-                pair = mainView.SupportLang.FirstOrDefault(p => p.Name == InitLanguage);
+                pair = mainViewModel.SupportLang.FirstOrDefault(p => p.Name == InitLanguage);
             }
             if (pair == null)
             {
                 app.LogBootInfo("Get OS Language Error!", LogLevel.Error);
                 return;
             }
-            CurrentLanguageLocale = (string)pair.Key;
-            CurrentLanguage = (string)pair.Name;
+            CurrentLanguageLocale = pair.Key;
+            CurrentLanguage = pair.Name;
             LoadLanguageResource(CurrentLanguage);
         }
 
@@ -162,37 +162,37 @@ namespace ACME
         /// Called with one argument, this overload wins over the one with the optional parameter.
         /// It only maps the three listed culture names to "en" and returns anything else unchanged.
         /// </summary>
-        private string getLang(string e)
+        private string getLang(string culture)
         {
-            if (e == "en-US" || e == "zh-TW" || e == "zh-CN")
+            if (culture == "en-US" || culture == "zh-TW" || culture == "zh-CN")
             {
                 return "en";
             }
-            return e;
+            return culture;
         }
 
-        private string getLang(string e, string o = "en")
+        private string getLang(string culture, string fallback = "en")
         {
-            if (StringUtil.IsNullOrEmpty(e))
+            if (StringUtil.IsNullOrEmpty(culture))
             {
-                return o;
+                return fallback;
             }
             // Splits the culture name on '-', so "zh-Hant-TW" yields "Hant" as the second part and
             // maps to zh-CHT, while "zh" alone maps to zh-CHS.
-            string[] n = e.Split(char.Parse("-"));
-            var r = n[0];
-            if (r == "zh")
+            string[] parts = culture.Split('-');
+            var language = parts[0];
+            if (language == "zh")
             {
-                if (n.Length <= 1)
+                if (parts.Length <= 1)
                 {
                     return "zh-CHS";
                 }
-                var item = n[1];
-                if (item == "Hans" || item == "CN")
+                var subtag = parts[1];
+                if (subtag == "Hans" || subtag == "CN")
                 {
                     return "zh-CHS";
                 }
-                if (item == "Hant" || item == "TW" || item == "HK")
+                if (subtag == "Hant" || subtag == "TW" || subtag == "HK")
                 {
                     return "zh-CHT";
                 }
@@ -200,33 +200,33 @@ namespace ACME
                 // Simplified.
                 return "zh-CHS";
             }
-            if (r == ("en")) {
-                return r;
+            if (language == "en") {
+                return language;
             }
             else
             {
                 // Every non-Chinese, non-English culture, such as "fr-FR", falls back to the
                 // caller's default.
-                return o;
+                return fallback;
             }            
         }
 
         public void LoadLanguageResource(string langKey, bool relative = true, bool clear = true, bool isInit=false)
         {
-            var e = langKey.ToLower();
-            langKey = e;
+            var lowerKey = langKey.ToLower();
+            langKey = lowerKey;
             bool convert = false;
             if (langKey.Equals("zh-cht"))
             {
                 langKey = "zh-chs";
                 convert = true;
             }
-            List<string> list = new List<string>{
+            List<string> paths = new List<string>{
                 @"\resources\i18n\"+ langKey + ".xaml",
                 @"\resources\i18n\extend\" + langKey + ".xaml"
             };
 
-            bool actionFlag = false;
+            bool anyLoaded = false;
 
             ResourceDictionary langResource = new ResourceDictionary();
             string baseLang = getLang(langKey);
@@ -250,32 +250,32 @@ namespace ACME
                 }
             }
 
-            foreach (string index in list)
+            foreach (string path in paths)
             { 
-                app.LogBootInfo("load resource: " + langKey + ",resourcePath: " + index);
+                app.LogBootInfo("load resource: " + langKey + ",resourcePath: " + path);
                 try
                 {
-                    ResourceDictionary _resource = new ResourceDictionary();
+                    ResourceDictionary resource = new ResourceDictionary();
                     // Paths are relative to the application unless relative is false or the path
                     // starts with "http".
-                    _resource.Source = new Uri(index, (relative && !index.StartsWith("http")) ? UriKind.Relative : UriKind.Absolute);
+                    resource.Source = new Uri(path, (relative && !path.StartsWith("http")) ? UriKind.Relative : UriKind.Absolute);
                     // Set only after Source has been assigned without throwing, so the flag
                     // records whether at least one of the two files actually loaded.
-                    actionFlag = true;
+                    anyLoaded = true;
 
                     if (convert)
                     {
-                        foreach (var item in _resource.Keys)
+                        foreach (var item in resource.Keys)
                         {
                             // Each value is stored back as converted text, so any non-string
                             // resource is replaced by its ToString result.
-                            _resource[item] = ChineseConverter.Convert(_resource[item].ToString(), ChineseConversionDirection.SimplifiedToTraditional);
+                            resource[item] = ChineseConverter.Convert(resource[item].ToString(), ChineseConversionDirection.SimplifiedToTraditional);
                         }
                     }
 
-                    foreach (var item in _resource.Keys)
+                    foreach (var item in resource.Keys)
                     {
-                        langResource[item] = _resource[item];
+                        langResource[item] = resource[item];
                     }
                 }
                 catch(Exception ex)
@@ -288,15 +288,15 @@ namespace ACME
 
             // Caches the merged dictionary under the lowercased key. When no file loaded, it
             // removes any stale entry so callers see null.
-            if (actionFlag)
+            if (anyLoaded)
             {
-                app.Properties["key_dc_1_" + e] = langResource;
+                app.Properties["key_dc_1_" + lowerKey] = langResource;
             }
             else
             {
-                app.Properties.Remove("key_dc_1_" + e);
+                app.Properties.Remove("key_dc_1_" + lowerKey);
             }
-            app.LogBootInfo("Language resource " + e + " loaded.");
+            app.LogBootInfo("Language resource " + lowerKey + " loaded.");
         }
     }
 }

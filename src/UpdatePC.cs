@@ -14,7 +14,7 @@ namespace ACME
     public partial class UpdatePC : Window
     {
         SoftwareInfo _info;
-        CheckUpdateResult _param;
+        CheckUpdateResult _updateResult;
         bool _success;
 
         // 初始化
@@ -24,24 +24,24 @@ namespace ACME
         }
 
         // UpdatePC 的初始化
-        public void Setup(SoftwareInfo info, CheckUpdateResult param)
+        public void Setup(SoftwareInfo info, CheckUpdateResult updateResult)
         {
             _info = info;
-            _param = param;
-            DataContext = _param;
+            _updateResult = updateResult;
+            DataContext = _updateResult;
 
             txtCurrVer.Text = info.Version.ToString();
 
-            btnCancel.IsEnabled = !param.MustForceUpdate;
+            btnCancel.IsEnabled = !updateResult.MustForceUpdate;
 
         }
 
         // 下载文件
-        private void OnUpdate(object a, RoutedEventArgs e)
+        private void OnUpdate(object sender, RoutedEventArgs e)
         {
             if (_success)
             {
-                System.Diagnostics.Process p = new System.Diagnostics.Process
+                System.Diagnostics.Process process = new System.Diagnostics.Process
                 {
                     StartInfo = new System.Diagnostics.ProcessStartInfo
                     (
@@ -49,16 +49,16 @@ namespace ACME
                         "/update"
                     )
                 };
-                p.StartInfo.UseShellExecute = true;
-                p.Start();
+                process.StartInfo.UseShellExecute = true;
+                process.Start();
 
                 Environment.Exit(0);
                 return;
             }
 
-            UpdateHelper up = new UpdateHelper();
+            UpdateHelper updateHelper = new UpdateHelper();
 
-            if (up.DownloadNewer(_info, _param) != CheckUpdateValue.Newer)
+            if (updateHelper.DownloadNewer(_info, _updateResult) != CheckUpdateValue.Newer)
             {
                 return;
             }
@@ -67,12 +67,12 @@ namespace ACME
 
             this.btnCancel.IsEnabled = this.btnUpdate.IsEnabled = false;
 
-            up.DownloadPercent = new Action<DownloadProgressChangedEventArgs>(x =>
+            updateHelper.DownloadPercent = new Action<DownloadProgressChangedEventArgs>(x =>
             {
                 progress.Value = x.ProgressPercentage;
             });
 
-            up.DownloadCompleted = new Action<AsyncCompletedEventArgs>(x =>
+            updateHelper.DownloadCompleted = new Action<AsyncCompletedEventArgs>(x =>
             {
                 try
                 {
@@ -90,40 +90,40 @@ namespace ACME
                         return;
                     }
 
-                    string originalFullPath = _info.ExePath + "/" + _info.TempExeName;
-                    if (File.Exists(originalFullPath))
+                    string downloadedFullPath = _info.ExePath + "/" + _info.TempExeName;
+                    if (File.Exists(downloadedFullPath))
                     {
                         bool hashIsValid;  // 是否md5/sha1检查通过
-                        using (MD5 check = MD5.Create())
+                        using (MD5 md5 = MD5.Create())
                         using (SHA1 sha1 = SHA1.Create())
-                        using (var fs = File.OpenRead(originalFullPath))
+                        using (var fs = File.OpenRead(downloadedFullPath))
                         {
-                            if (_param.FileSize != fs.Length)
+                            if (_updateResult.FileSize != fs.Length)
                             {
                                 message.Text = this.TryFindResource("strDownloadError").ToString();
                                 return;
                             }
 
                             // 检查SHA1
-                            if (!StringUtil.IsNullOrEmpty(_param.SHA1))
+                            if (!StringUtil.IsNullOrEmpty(_updateResult.SHA1))
                             {
                                 byte[] hash = sha1.ComputeHash(fs);
-                                hashIsValid = _param.SHA1.ToLower() == BitConverter.ToString(hash).Replace("-", "").ToLower();
+                                hashIsValid = _updateResult.SHA1.ToLower() == BitConverter.ToString(hash).Replace("-", "").ToLower();
                             }
-                            else if (StringUtil.IsNullOrEmpty(_param.MD5) || _param.MD5.Equals("none", StringComparison.OrdinalIgnoreCase))
+                            else if (StringUtil.IsNullOrEmpty(_updateResult.MD5) || _updateResult.MD5.Equals("none", StringComparison.OrdinalIgnoreCase))
                             {
                                 hashIsValid = true;  // 服务器端没有提供MD5
                             }
                             else
                             {
-                                byte[] hash = check.ComputeHash(fs);
-                                hashIsValid = _param.MD5.ToLower() == (BitConverter.ToString(hash).Replace("-", "")).ToLower();
+                                byte[] hash = md5.ComputeHash(fs);
+                                hashIsValid = _updateResult.MD5.ToLower() == BitConverter.ToString(hash).Replace("-", "").ToLower();
                             }
 
                             if (!hashIsValid)
                             {
                                 message.Text = this.TryFindResource("strDownloadError").ToString();
-                                this.btnCancel.IsEnabled = !_param.MustForceUpdate;
+                                this.btnCancel.IsEnabled = !_updateResult.MustForceUpdate;
                                 return;
                             }
 
@@ -148,7 +148,7 @@ namespace ACME
                         }
 
                         // 将下载的文件复制为ACME.exe
-                        File.Copy(originalFullPath, _info.FullPath ?? "");
+                        File.Copy(downloadedFullPath, _info.FullPath ?? "");
                     }
 
                     // 下载完成
@@ -162,7 +162,7 @@ namespace ACME
                 finally
                 {
                     btnUpdate.IsEnabled = true;
-                    btnCancel.IsEnabled = !_param.MustForceUpdate;
+                    btnCancel.IsEnabled = !_updateResult.MustForceUpdate;
                 }
             });
         }

@@ -53,7 +53,7 @@ namespace ElriFen
         internal static extern bool ShowWindow(IntPtr hWnd, ShowWindowCommands nCmdShow);
 
         [System.Runtime.InteropServices.DllImport("wininet.dll", EntryPoint = "InternetGetConnectedState")]
-        public static extern bool InternetGetConnectedState(out int conState, int reader);
+        public static extern bool InternetGetConnectedState(out int flags, int reserved);
 
         internal enum ShowWindowCommands
         {
@@ -124,34 +124,34 @@ namespace ElriFen
         void OnStartup(object o, StartupEventArgs e)
         {
             var softwareInfo = UpdateHelper.GetSoftwareInfo();
-            bool mRestartMainForm = Environment.GetCommandLineArgs().Contains("RestartMainForm");
+            bool restartMainForm = Environment.GetCommandLineArgs().Contains("RestartMainForm");
 
             #region 高级参数
-			ContextSetting p = new ContextSetting();
-			p.OEMCompanyName = BuildProperties.OEMCompanyName;
-			p.SupportModelPrefix = BuildProperties.OEMModelPrefix;
+			ContextSetting setting = new ContextSetting();
+			setting.OEMCompanyName = BuildProperties.OEMCompanyName;
+			setting.SupportModelPrefix = BuildProperties.OEMModelPrefix;
 
-			p.DefaultEQCount = 31;
-			p.DefaultGainInCount = 10;
-			p.FixDemoModel = BuildProperties.FixDemoModel;
-			p.OEMHigh = BuildProperties.OEMCustomIdHigh;
-            p.OEMLow = BuildProperties.OEMCustomIdLow;
+			setting.DefaultEQCount = 31;
+			setting.DefaultGainInCount = 10;
+			setting.FixDemoModel = BuildProperties.FixDemoModel;
+			setting.OEMHigh = BuildProperties.OEMCustomIdHigh;
+            setting.OEMLow = BuildProperties.OEMCustomIdLow;
 				
-			string themeCN = BuildProperties.OEMThemeName;
+			string themeName = BuildProperties.OEMThemeName;
             #endregion
 
             #region Theme Loading
 
-            if (StringUtil.IsNullOrEmpty(themeCN))
+            if (StringUtil.IsNullOrEmpty(themeName))
             {
-                themeCN = "Dark";
+                themeName = "Dark";
             }
             else
             {
-                themeCN = ("Theme_" + themeCN).ToUpper();
+                themeName = ("Theme_" + themeName).ToUpper();
             }
 
-            LoadResourceDictionary("/ACMEUIBase;component/Theme/" + themeCN + ".xaml", true);
+            LoadResourceDictionary("/ACMEUIBase;component/Theme/" + themeName + ".xaml", true);
             LoadResourceDictionary("Language/Resources.EN.xaml", true);
 
             #endregion
@@ -175,9 +175,9 @@ namespace ElriFen
 
                 language_Config.SubtitudeLanguageResources(language_Config.CurrentLanguage);
             }
-            catch (Exception eee)
+            catch (Exception ex)
             {
-                logger.Error(eee);
+                logger.Error(ex);
             }
             ShowBootStatus("SYS_LANG_RESOURCE", 2);
             #endregion
@@ -193,14 +193,14 @@ namespace ElriFen
                 mMemoryMappedFile = MemoryMappedFile.OpenExisting(mapName);
                 LogBootInfo("MemoryMap已创建");
 
-                using (var mAccessor = mMemoryMappedFile.CreateViewAccessor())
+                using (var existingAccessor = mMemoryMappedFile.CreateViewAccessor())
                 {
-                    var alivePid = mAccessor.ReadInt32(0);
+                    var alivePid = existingAccessor.ReadInt32(0);
                     Process runningProcess = Process.GetProcessById(alivePid);
                     if (runningProcess != null)
                     {
                         var runningDialog = new ACME.MessageBox("SYS_APP_RUNNING", "", MessageBoxImage.Hand, MessageBoxButton.YesNo, null);
-                        if (mRestartMainForm || runningDialog.ShowDialog() == true)
+                        if (restartMainForm || runningDialog.ShowDialog() == true)
                         {
                             logger.Info(string.Format("Close procss, pid:{0}", runningProcess.Id));
                             runningProcess.Kill();
@@ -228,16 +228,16 @@ namespace ElriFen
 
             mMemoryMappedFile = MemoryMappedFile.CreateOrOpen(mapName, 100, MemoryMappedFileAccess.ReadWrite);
 
-            var mAccessor1 = mMemoryMappedFile.CreateViewAccessor();
+            var accessor = mMemoryMappedFile.CreateViewAccessor();
             try
             {
                 var pid = System.Diagnostics.Process.GetCurrentProcess().Id;
                 LogBootInfo($"本次调试pid:{pid}");
-                mAccessor1.Write(0, pid);
+                accessor.Write(0, pid);
             }
             finally
             {
-                if (mAccessor1 != null) mAccessor1.Dispose();
+                if (accessor != null) accessor.Dispose();
             }
             #endregion
 
@@ -266,13 +266,13 @@ namespace ElriFen
             #region 初始化工作目录
             var version = Assembly.GetEntryAssembly().GetName().Version;
             Resources["AppVersion"] = version.ToString();
-            context = new ACMESimpleContext680(p);
+            context = new ACMESimpleContext680(setting);
             #endregion
 
-            var c = FindResource("MainViewModel") as MainViewModel;
-            c.CurrentSyncMode = SyncMode.PC;
-            context.TopViewModel = c;
-            c.Context = context;
+            var mainViewModel = FindResource("MainViewModel") as MainViewModel;
+            mainViewModel.CurrentSyncMode = SyncMode.PC;
+            context.TopViewModel = mainViewModel;
+            mainViewModel.Context = context;
 
             #region 屏幕尺寸
             LogBootInfo(BootStepPrefix + FindLocaleString("SYS_SCREEN_INFO"));
@@ -280,13 +280,13 @@ namespace ElriFen
             var screenSize = ACMEUIBase.Util.SystemUIUtil.GetScreenActualSize();
             if (System.Windows.Forms.Screen.PrimaryScreen != null)
             {
-                c.HighDentity = screenSize.Width >= 1280d;
-                c.EnoughHeight = screenSize.Height >= 720d;
+                mainViewModel.HighDentity = screenSize.Width >= 1280d;
+                mainViewModel.EnoughHeight = screenSize.Height >= 720d;
             }
             #endregion
 
-            c.CultureKey = language_Config.CurrentLanguageLocale;
-            c.PropertyChanged += new PropertyChangedEventHandler(OnMainViewModelPropertyChanged);
+            mainViewModel.CultureKey = language_Config.CurrentLanguageLocale;
+            mainViewModel.PropertyChanged += new PropertyChangedEventHandler(OnMainViewModelPropertyChanged);
 
             #region 查找同步逻辑和主窗口
             LogBootInfo(BootStepPrefix + FindLocaleString("SYS_LOAD_ASSEMBLY"));
@@ -327,8 +327,8 @@ namespace ElriFen
             {
                 syncConfig = new SyncConfig_default_12();
             }
-            c.SyncLogicConfig = syncConfig;
-            syncConfig.SetConfig(c);
+            mainViewModel.SyncLogicConfig = syncConfig;
+            syncConfig.SetConfig(mainViewModel);
 
             LogBootInfo(BootStepPrefix + FindLocaleString("SYS_FIND_MAINFORM"));
             string mainWindowClass = BuildProperties.OEMMainWindowClass;
@@ -408,9 +408,9 @@ namespace ElriFen
 
                 if (updateResult != null && updateResult.Result == CheckUpdateValue.Known_BookUpdateReturnByte && updateResult.HasUpdate)
                 {
-                    var UpdateWindow = new UpdatePC();
-                    UpdateWindow.Setup(UpdateHelper.GetSoftwareInfo(), updateResult);
-                    bool? dialogResult = UpdateWindow.ShowDialog();
+                    var updateWindow = new UpdatePC();
+                    updateWindow.Setup(UpdateHelper.GetSoftwareInfo(), updateResult);
+                    bool? dialogResult = updateWindow.ShowDialog();
 
                     if (dialogResult == false && updateResult.MustForceUpdate)
                     {
@@ -449,10 +449,10 @@ namespace ElriFen
                 if (connectResult != ConnectDeviceResult.Success)
                 {
                     ShowBootStatus("SYS_SELECT_MODEL", 25);
-                    if (!StringUtil.IsNullOrEmpty(p.FixDemoModel))
+                    if (!StringUtil.IsNullOrEmpty(setting.FixDemoModel))
                     {
-                        LogBootInfo("FixDemoModel:" + p.FixDemoModel);
-                        modelName = p.FixDemoModel;
+                        LogBootInfo("FixDemoModel:" + setting.FixDemoModel);
+                        modelName = setting.FixDemoModel;
                     }
                     else
                     {
@@ -485,32 +485,32 @@ namespace ElriFen
             #endregion
 
             #region 硬件更新
-			bool adb = false;
+			bool deviceConnected = false;
 
 			if(context.ActiveDevice != null)
 			{
-				adb = context.ActiveDevice.ActualConnected;
+				deviceConnected = context.ActiveDevice.ActualConnected;
 			}
 
-            if (adb && InternetGetConnectedState(out connectState, 0))
+            if (deviceConnected && InternetGetConnectedState(out connectState, 0))
             {
                 LogBootInfo("Check hardware update");
                 try
                 {
-					IAudioAttribute demoData = context.ActiveDeviceData.DataDescription;
+					IAudioAttribute deviceDescription = context.ActiveDeviceData.DataDescription;
                     var hidPoint = context.ActiveDevice.ConnectPoint as HIDConnectPoint;
 
 					HardwareInfo hardware = new HardwareInfo();
                     hardware.VID = hidPoint.VendorID;
                     hardware.PID = hidPoint.ProductID;
 					hardware.Type = SoftwareType.MUSE;
-					hardware.OEMHigh = demoData.CustomerIdHigh;
-					hardware.OEMLow = demoData.CustomerIdLow;
-					hardware.DeviceModel = demoData.MajorModelString;
-					hardware.MCUVersion = demoData.MCUVersion;
-					hardware.ProtocalVersion = demoData.Protocol;
-					hardware.BTVersion = demoData.BTVersion;
-                    hardware.SerialNo = demoData.SerialNo;
+					hardware.OEMHigh = deviceDescription.CustomerIdHigh;
+					hardware.OEMLow = deviceDescription.CustomerIdLow;
+					hardware.DeviceModel = deviceDescription.MajorModelString;
+					hardware.MCUVersion = deviceDescription.MCUVersion;
+					hardware.ProtocalVersion = deviceDescription.Protocol;
+					hardware.BTVersion = deviceDescription.BTVersion;
+                    hardware.SerialNo = deviceDescription.SerialNo;
                     CheckUpdateResult result = UpdateHelper.GetUpdateInfo(hardware);
 
                     Console.WriteLine(result.ToString());
@@ -556,7 +556,7 @@ namespace ElriFen
 
                 #region 判断窗口位置
 
-                if(c.EnoughHeight)
+                if(mainViewModel.EnoughHeight)
                 {
                     MainWindow.WindowStartupLocation = WindowStartupLocation.CenterScreen;
                 }
@@ -576,7 +576,7 @@ namespace ElriFen
                 logger.Error(createFailure, "Create main window failed:" + createFailure.Message + "\r\n" + createFailure.StackTrace);
             }
 
-            bool mBootCompleted = false;
+            bool bootCompleted = false;
             if (!(MainWindow is MainWindowBase))
             {
                 ShowBootStatus("ERR_UI_CLOSED", 100);
@@ -591,7 +591,7 @@ namespace ElriFen
                     {
                         MainWindow.Show();
                     }
-                    mBootCompleted = true;
+                    bootCompleted = true;
                 }
                 catch (Exception showException)//窗口展示失败
                 {
@@ -600,7 +600,7 @@ namespace ElriFen
                 }
             }
 
-            if (mBootCompleted)
+            if (bootCompleted)
             {
                 NLog.LogManager.Configuration.RemoveTarget("asyncbootlog");
                 mBootWindow.Closing += (s, args) => { args.Cancel = true; mBootWindow.Hide(); };
@@ -660,11 +660,11 @@ namespace ElriFen
 		{
 			if (e.Exception is FileVersionTooHighException er)
 			{
-				ACME.MessageBox lut = new ACME.MessageBox(
+				ACME.MessageBox versionDialog = new ACME.MessageBox(
 				String.Format(FindResource("PROMPT_APP_VERSION_TOO_HIGH").ToString(), er.FileVersion, er.AppVersion),
 				"PROMPT_TITLE",
 				MessageBoxImage.Hand, MessageBoxButton.OK, null);
-				lut.ShowDialog();
+				versionDialog.ShowDialog();
 				e.Handled = true;
 			}
 			else if (!(e.Exception is NotSupportedException) && !(e.Exception is IndexOutOfRangeException))
