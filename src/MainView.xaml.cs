@@ -10,7 +10,7 @@ using ACME.ExtControl;
 namespace ACME
 {
     /// <summary>
-    /// Interaction logic for MainWindow.xaml
+    /// Interaction logic for MainView.xaml
     /// </summary>
     public partial class MainView
     {
@@ -411,16 +411,6 @@ namespace ACME
                 {
                     item.Increment = 0.2;
                 }
-
-                if (item.Value < -30)
-                {
-                    item.Increment = 0.2;
-                }
-
-                if (item.Value < -30)
-                {
-                    item.Increment = 0.2;
-                }
             }
         }
 
@@ -481,12 +471,12 @@ namespace ACME
             // A bound Text is looked up by its binding rather than by its displayed text, because
             // the displayed text is already in the current language.
             object objInfo = tbSelected.ReadLocalValue(TextBlock.TextProperty);
-            Type types = objInfo.GetType();
+            Type type = objInfo.GetType();
             // Only a local value whose type is named BindingExpression has its binding read by
             // reflection; anything else falls through to the plain Text lookup.
-            if (types.Name == "BindingExpression")
+            if (type.Name == "BindingExpression")
             {
-                object objBinding = types.InvokeMember("ParentBinding", BindingFlags.Public | BindingFlags.Instance | BindingFlags.GetProperty, null, objInfo, null);
+                object objBinding = type.InvokeMember("ParentBinding", BindingFlags.Public | BindingFlags.Instance | BindingFlags.GetProperty, null, objInfo, null);
                 Console.WriteLine(objBinding);
 
                 if (this.tForm != null)
@@ -561,10 +551,9 @@ namespace ACME
                 CheckLock();
             }
 
-            int index = ClientArea.SelectedIndex;
             // Only entering the mix tab notifies the base. The base method is called directly, not
             // the override, so SelectedIndex is not set again from inside its own change event.
-            if (index == 1)
+            if (ClientArea.SelectedIndex == 1)
             {
                 //show mix view
                 base.SwitchToMixView(true);

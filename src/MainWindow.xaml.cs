@@ -93,11 +93,6 @@ namespace ACME
             if (s != null)
             {
                 // Below -30 the step becomes 0.2; at or above -30 the increment is left as it is.
-                // The second and third checks repeat the first and change nothing.
-                if (s.Value < -30)
-                    s.Increment = 0.2;
-                if (s.Value < -30)
-                    s.Increment = 0.2;
                 if (s.Value < -30)
                     s.Increment = 0.2;
             }
@@ -139,12 +134,12 @@ namespace ACME
                 {
                     // The label inside a PropertyGrid row comes from the item's Content, read by
                     // reflection, instead of from the displayed text.
-                    object temp = type.InvokeMember("Content", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.GetProperty,
+                    object content = type.InvokeMember("Content", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.GetProperty,
                                      null, o, null);
-                    Console.WriteLine(temp);
+                    Console.WriteLine(content);
 
                     if (tForm != null)
-                        tForm.FindAKeyword(temp.ToString());
+                        tForm.FindAKeyword(content.ToString());
                 }
                 else
                     if (tForm != null)

@@ -96,7 +96,7 @@ namespace ACME
             }
         }
 
-        private void btnPopupOption_Click(object e, RoutedEventArgs o)
+        private void btnPopupOption_Click(object sender, RoutedEventArgs e)
         {
             popFunctions.IsOpen = !popFunctions.IsOpen;
         }
@@ -123,32 +123,32 @@ namespace ACME
         /// Handles the button in each channel-list row; its DataContext is the row's
         /// OutputChannelData.
         /// </summary>
-        private void Button_Click(object e, RoutedEventArgs o)
+        private void Button_Click(object sender, RoutedEventArgs e)
         {
-            var ctrl = e as System.Windows.Controls.Button;
-            ACME.Data.OutputChannelData bd = null;
+            var ctrl = sender as System.Windows.Controls.Button;
+            ACME.Data.OutputChannelData channelData = null;
             if (ctrl == null) return;
             // With gain sync auto-active, the channel is put into the empty-named group for both
             // gain and delay, whether or not it is linking now, so the two groups stay the same.
             // Otherwise the normal sync-group dialog handles the click.
             if (Vm.SyncGainGroupVM.AutoActive)
             {
-                bd = ctrl.DataContext as ACME.Data.OutputChannelData;
-                if (bd == null) return;
-                if (bd.GainLinkStatus.Linking)
+                channelData = ctrl.DataContext as ACME.Data.OutputChannelData;
+                if (channelData == null) return;
+                if (channelData.GainLinkStatus.Linking)
                 {
-                    Vm.SyncGainGroupVM.SetChToGroup(bd.OutputChannelNo, "");
-                    Vm.SyncDelayGroupVM.SetChToGroup(bd.OutputChannelNo, "");
+                    Vm.SyncGainGroupVM.SetChToGroup(channelData.OutputChannelNo, "");
+                    Vm.SyncDelayGroupVM.SetChToGroup(channelData.OutputChannelNo, "");
                 }
                 else
                 {
-                    Vm.SyncGainGroupVM.SetChToGroup(bd.OutputChannelNo, "");
-                    Vm.SyncDelayGroupVM.SetChToGroup(bd.OutputChannelNo, "");
+                    Vm.SyncGainGroupVM.SetChToGroup(channelData.OutputChannelNo, "");
+                    Vm.SyncDelayGroupVM.SetChToGroup(channelData.OutputChannelNo, "");
                 }
             }
             else
             {
-                btnSyncGroup_Click(e, o);
+                btnSyncGroup_Click(sender, e);
             }
         }
     }

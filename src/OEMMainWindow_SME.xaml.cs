@@ -112,12 +112,12 @@ namespace ACME
         {
             base.ReConstructBinding();
 
-            IDeviceData dd = (IDeviceData)Controller.DeviceData;
+            IDeviceData deviceData = Controller.DeviceData;
             // Remote line input (LineInput2) is taken out of the allowed sources each time
             // bindings are rebuilt, so this model never offers it as a mix input.
-            ILineInSource remote = dd.AllowLineInSources.FirstOrDefault(a => a.SrcType == LineInSourceType.LineInput2);
+            ILineInSource remote = deviceData.AllowLineInSources.FirstOrDefault(a => a.SrcType == LineInSourceType.LineInput2);
             if (remote != null)
-                dd.AllowLineInSources.Remove(remote);
+                deviceData.AllowLineInSources.Remove(remote);
 
             // Clearing ItemsSource before setting the same array again makes the list rebuild its
             // items, because re-assigning the identical reference would not refresh the shown
@@ -155,7 +155,7 @@ namespace ACME
         protected override bool MustShowUnlockNow()
         {
             // The unlock screen is needed on every tab except the home tab (index 0).
-            return (ClientArea.SelectedIndex != 0) ? true:false;
+            return ClientArea.SelectedIndex != 0;
         }
         #endregion
 

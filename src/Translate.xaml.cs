@@ -113,21 +113,21 @@ namespace ACME
             this.app = app;
             this.window = window;
             this.mvm = app.FindResource("MainViewModel") as MainViewModel;
-            var columnAll = resourceLang.Columns.Add("KEY", typeof(string));
+            var keyColumn = resourceLang.Columns.Add("KEY", typeof(string));
             resourceLang.Columns.Add("所有語系", typeof(string));
             resourceLang.Columns.Add("IsDirty", typeof(bool));
-            resourceLang.PrimaryKey = new System.Data.DataColumn[] { columnAll };
+            resourceLang.PrimaryKey = new System.Data.DataColumn[] { keyColumn };
             InitializeComponent();
             // Runs before LoadLanguages, when resourceLang has no rows yet, so the RefLang setter
             // loops over nothing and never touches the still-empty allLang; the reference column
             // is filled later in LoadLanguages.
             this.RefLang = this.mvm.SupportLang.First(x => x.Key == this.mvm.CultureKey);
-            var tempRefLang = System.Configuration.ConfigurationManager.AppSettings["Translate-RefLang"]?.ToString();
-            if (!string.IsNullOrEmpty(tempRefLang))
+            var savedTargetLang = System.Configuration.ConfigurationManager.AppSettings["Translate-RefLang"];
+            if (!string.IsNullOrEmpty(savedTargetLang))
             {
                 // The stored setting holds the last target language (written in Translate_Closed),
                 // so it restores the target column, not the reference language.
-                var matchLang = this.mvm.SupportLang.FirstOrDefault(x => x.Name == tempRefLang);
+                var matchLang = this.mvm.SupportLang.FirstOrDefault(x => x.Name == savedTargetLang);
                 if (matchLang != null)
                 {
                     this.TargetLang = matchLang;
@@ -171,18 +171,18 @@ namespace ACME
             {
                 cultureKey = "zh-CHS";
             }
-            string cnXamlPath = "/ACMEUIBase;component/Language/" + cultureKey + ".xaml";
-            string twXamlPath = "/SOLDELOR;component/Language/" + cultureKey + ".xaml";
-            Dictionary<string, string> temp = LoadResourceDictionary(cnXamlPath);
-            Dictionary<string, string> temp1 = LoadResourceDictionary(twXamlPath);
+            string uiBaseXamlPath = "/ACMEUIBase;component/Language/" + cultureKey + ".xaml";
+            string appXamlPath = "/SOLDELOR;component/Language/" + cultureKey + ".xaml";
+            Dictionary<string, string> uiBaseTexts = LoadResourceDictionary(uiBaseXamlPath);
+            Dictionary<string, string> appTexts = LoadResourceDictionary(appXamlPath);
             SortedDictionary<string, string> result = new SortedDictionary<string, string>();
-            foreach (string key in temp.Keys)
+            foreach (string key in uiBaseTexts.Keys)
             {
-                result[key] = temp[key];
+                result[key] = uiBaseTexts[key];
             }
-            foreach (string key in temp1.Keys)
+            foreach (string key in appTexts.Keys)
             {
-                result[key] = temp1[key];
+                result[key] = appTexts[key];
             }
             if (convert)
             {
@@ -203,10 +203,10 @@ namespace ACME
         {
             var success = false;
             Dictionary<string, string> resultDictionary = new Dictionary<string, string>();
-            ResourceDictionary cnRd = new ResourceDictionary();
+            ResourceDictionary resourceDictionary = new ResourceDictionary();
             try
             {
-                cnRd.Source = new Uri(path, isPack ? UriKind.Relative : UriKind.Absolute);
+                resourceDictionary.Source = new Uri(path, isPack ? UriKind.Relative : UriKind.Absolute);
                 success = true;
             }
             catch (System.Exception e)
@@ -217,10 +217,9 @@ namespace ACME
             {
                 try
                 {
-                    foreach (var key in cnRd.Keys)
+                    foreach (var key in resourceDictionary.Keys)
                     {
-                        var item = key.ToString();
-                        resultDictionary[item] = cnRd[key].ToString();
+                        resultDictionary[key.ToString()] = resourceDictionary[key].ToString();
                     }
                 }
                 catch { }
@@ -245,17 +244,17 @@ namespace ACME
                 this.resourceLang.Columns.Add("Lang_" + ln.Name, typeof(string));
 
                 // Build columns and add it to listview.
-                DataGridTextColumn newCol1 = new DataGridTextColumn()
+                DataGridTextColumn langColumn = new DataGridTextColumn()
                 {
                     Header = ln.DisplayText,
                 };
 
-                newCol1.Width = 350;
-                newCol1.Binding = new Binding("Lang_" + ln.Name);
-                this.ItemGrid.Columns.Add(newCol1);
+                langColumn.Width = 350;
+                langColumn.Binding = new Binding("Lang_" + ln.Name);
+                this.ItemGrid.Columns.Add(langColumn);
                 // gridDicColumns is keyed by culture name and is what the TargetLang setter uses
                 // to show and hide columns.
-                this.gridDicColumns.Add(ln.Name, newCol1);
+                this.gridDicColumns.Add(ln.Name, langColumn);
 
                 // Hide or unhide column by target lang view.
                 if (this.TargetLang != ln)
@@ -281,8 +280,6 @@ namespace ACME
                 DataRow dataRow = this.resourceLang.NewRow();
                 dataRow["KEY"] = kvp.Key;
                 this.resourceLang.Rows.Add(dataRow);
-                SortedDictionary<string, DictionaryItem> temp = this.allLang["zh-CHS"];
-                string key = kvp.Key;
                 DictionaryItem item = new DictionaryItem()
                 {
                     Key = kvp.Key
@@ -291,7 +288,7 @@ namespace ACME
                 item.OrigValue = kvp.Value;
                 item.OldValue = kvp.Value;
                 item.CurrentValue = kvp.Value;
-                temp[key] = item;
+                this.allLang["zh-CHS"][kvp.Key] = item;
             }
 
             // Setup allLang dictionary.
@@ -299,8 +296,6 @@ namespace ACME
             {
                 foreach (var kvp in this.GetDictionary(ln.Name))
                 {
-                    SortedDictionary<string, DictionaryItem> temp = this.allLang[ln.Name];
-                    string key = kvp.Key;
                     DictionaryItem item = new DictionaryItem()
                     {
                         Key = kvp.Key
@@ -309,7 +304,7 @@ namespace ACME
                     item.OrigValue = kvp.Value;
                     item.OldValue = kvp.Value;
                     item.CurrentValue = kvp.Value;
-                    temp[key] = item;
+                    this.allLang[ln.Name][kvp.Key] = item;
                 }
             }
 
@@ -327,11 +322,10 @@ namespace ACME
                         // empty original value, as a cell edit of such a key does.
                         if (!this.allLang[ln.Name].ContainsKey(kvp.Key)) this.allLang[ln.Name][kvp.Key] = new DictionaryItem() { Key = kvp.Key, Culture = ln.Name, OrigValue = "" };
                         var data = this.allLang[ln.Name][kvp.Key];
-                        string value;
                         // Setting OldValue along with CurrentValue marks the loaded override as
                         // already saved, so it does not count as an unsaved edit.
-                        data.CurrentValue = value = kvp.Value;
-                        data.OldValue = value;
+                        data.CurrentValue = kvp.Value;
+                        data.OldValue = kvp.Value;
                     }
                 }
             }
@@ -369,11 +363,10 @@ namespace ACME
                 return;
             Console.WriteLine(drv["KEY"]);
             var key = drv["KEY"].ToString();
-            var newValue = "";
-            var target = (e.EditingElement as TextBox);
+            var target = e.EditingElement as TextBox;
             if (target == null)
                 return;
-            newValue = target.Text;
+            var newValue = target.Text;
             // A key the target language lacks gets a new item with empty original and old values,
             // so it counts as changed.
             if (this.allLang[this.TargetLang.Name].ContainsKey(key))
@@ -422,7 +415,7 @@ namespace ACME
                     // Only entries differing from the built-in wording are written; the file is
                     // rebuilt from scratch each time, also when unsaved edits leave it empty, so an
                     // override reverted to the original drops out of it.
-                    var changedList = this.allLang[ln.Name].Where(x => x.Value.DiffFromOrig == true).ToList();
+                    var changedList = this.allLang[ln.Name].Where(x => x.Value.DiffFromOrig).ToList();
                     if (changedList.Count > 0 || this.HasDirtyValue())
                     {
                         string path = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location) + @"\" + ln.Name + ".xaml";
@@ -580,7 +573,7 @@ namespace ACME
         /// </summary>
         private bool HasDirtyValue()
         {
-            return this.allLang[this.TargetLang.Name].Values.Any(x => x.Dirty == true);
+            return this.allLang[this.TargetLang.Name].Values.Any(x => x.Dirty);
         }
 
         private SaveResult Save()
@@ -588,21 +581,21 @@ namespace ACME
             if (HasDirtyValue())
             {
                 MessageBox mb = new MessageBox("You changed language values but not yet saved. Do you want to save?\n(Choosing \"No\" will discard the changes)", "Save?", MessageBoxImage.Asterisk, MessageBoxButton.YesNo);
-                var dr = mb.ShowDialog();
+                var dialogResult = mb.ShowDialog();
                 // A null dialog result falls through to the save branch, the same as "Yes".
-                if (dr != null && dr != true)
+                if (dialogResult != null && dialogResult != true)
                 {
                     return SaveResult.No;
                 }
                 else
                 {
-                    var changedKey = this.TargetLang;
+                    var changedLang = this.TargetLang;
                     // The list is copied before writing, so the file is written from a fixed
                     // snapshot.
-                    var changedList = new List<KeyValuePair<string, DictionaryItem>>(this.allLang[changedKey.Name].Where(x => x.Value.DiffFromOrig == true));
+                    var changedList = new List<KeyValuePair<string, DictionaryItem>>(this.allLang[changedLang.Name].Where(x => x.Value.DiffFromOrig));
                     if (changedList.Count > 0 || this.HasDirtyValue())
                     {
-                        string path = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location) + @"\" + changedKey.Name + ".xaml";
+                        string path = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location) + @"\" + changedLang.Name + ".xaml";
                         var settings = new XmlWriterSettings();
                         settings.Encoding = Encoding.UTF8;
                         settings.Indent = true;
@@ -631,7 +624,7 @@ namespace ACME
                             new MessageBox("File saving failed. Please check you don't have this file open in other program.", "Error", MessageBoxImage.Error, MessageBoxButton.OK).ShowDialog();
                             return SaveResult.Error;
                         }
-                        foreach (var item in this.allLang[changedKey.Name])
+                        foreach (var item in this.allLang[changedLang.Name])
                         {
                             item.Value.OldValue = item.Value.CurrentValue;
                         }
