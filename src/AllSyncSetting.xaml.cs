@@ -49,7 +49,7 @@ namespace ACME
 
             // 出力チャンネルを列挙し、左側リストを生成する
             MainViewModel mainVM = (MainViewModel)Controller.Context.TopViewModel;
-            AllSyncGroupDefine tmpDef = mainVM.SyncGroupVM;
+            AllSyncGroupDefine mainDef = mainVM.SyncGroupVM;
             AllSyncGroupDefine outputAllDef = new AllSyncGroupDefine()
             {
                 Type = GroupType.AllOutput,
@@ -57,14 +57,11 @@ namespace ACME
             };
             // The dialog edits this separate object, not SyncGroupVM, so checkbox changes reach
             // the main settings only when the OK handler copies them back.
-            tmpDef.CloneTo(outputAllDef);
-
-            _lstChannel1 = new List<KeyNamePair>();
-            _lstChannel2 = new List<KeyNamePair>();
+            mainDef.CloneTo(outputAllDef);
 
             // 出力チャネルを列挙し、処理する
-            OutputChannelSyncGroup define1 = tmpDef.Defines[0];
-            OutputChannelSyncGroup define2 = tmpDef.Defines[1];
+            OutputChannelSyncGroup define1 = mainDef.Defines[0];
+            OutputChannelSyncGroup define2 = mainDef.Defines[1];
             foreach (var item in define1.Items)
             {
                 _lstChannel1.Add(new KeyNamePair
@@ -72,7 +69,7 @@ namespace ACME
                     key: item.ChNo.ToString()
                     , name: "Output Ch" + item.ChNo.ToString()
                     , displayText: item.Name
-                    , isSelected: (define1.MainChNo != null && define1.MainChNo.ToString() == item.ChNo.ToString())
+                    , isSelected: define1.MainChNo != null && define1.MainChNo.ToString() == item.ChNo.ToString()
                 ));
             }
             foreach (var item in define2.Items)
@@ -87,9 +84,9 @@ namespace ACME
             }
 
             // 四系統用 （ver6.3より）
-            if (tmpDef.GroupCount > 2)
+            if (mainDef.GroupCount > 2)
             {
-                var define3 = tmpDef.Defines[2];
+                var define3 = mainDef.Defines[2];
 
                 _lstChannel3 = new List<KeyNamePair>();
                 foreach (var item in define3.Items)
@@ -99,7 +96,7 @@ namespace ACME
                         key: item.ChNo.ToString()
                         , name: "Output Ch" + item.ChNo.ToString()
                         , displayText: item.Name
-                        , isSelected: (define3.MainChNo != null && define3.MainChNo.ToString() == item.ChNo.ToString())
+                        , isSelected: define3.MainChNo != null && define3.MainChNo.ToString() == item.ChNo.ToString()
                     ));
                 }
             }
@@ -108,7 +105,7 @@ namespace ACME
             // attached to group1..group3 after it, because the named controls exist only then.
             InitializeComponent();
 
-            if(mainVM.ShowWindowMax == true)
+            if(mainVM.ShowWindowMax)
             {
                 // A maximized main window scales the dialog by the same factors, e.g. 600 x 1.5 =
                 // 900 wide.
@@ -162,7 +159,7 @@ namespace ACME
 
             // With RelatePolicy on, no base channel is needed. The options above are already
             // stored, and the dialog closes.
-            if (define.RelatePolicy == true)
+            if (define.RelatePolicy)
             {
                 OK();
                 return;

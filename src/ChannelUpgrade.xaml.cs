@@ -45,10 +45,10 @@ namespace ACME
         /// <summary>
         /// Not wired to the Verify button, which calls BeginVerify.
         /// </summary>
-        private void btnVerify_Click(Object e, RoutedEventArgs o)
+        private void btnVerify_Click(object sender, RoutedEventArgs e)
         {
-            IDeviceSDK sdk = ((IController)this.controller).SDK;
-            IAudioDevice dev = ((IController)this.controller).Device;
+            IDeviceSDK sdk = this.controller.SDK;
+            IAudioDevice dev = this.controller.Device;
             // Reads 0x1000 bytes at 0x72000 and discards the result.
             sdk.UpgradeRead(dev, 0x72000, 0x1000);
         }
@@ -58,8 +58,8 @@ namespace ACME
             // unknown.
             if(this.LastBinMoreChannel.HasValue)
             {
-                IDeviceSDK sdk = ((IController)this.controller).SDK;
-                IAudioDevice dev = ((IController)this.controller).Device;
+                IDeviceSDK sdk = this.controller.SDK;
+                IAudioDevice dev = this.controller.Device;
                 SaveFileDialog saveFileDialog = new SaveFileDialog();
                 saveFileDialog.DefaultExt = "*.pnv2";
                 saveFileDialog.CheckPathExists = true;
@@ -76,8 +76,8 @@ namespace ACME
                         Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new Action(delegate { }));
                         // Reads 11 blocks from one of two flash layouts picked by the last bin
                         // file's channel mode: more channels gives 0x2000 * 11 = 0x16000 bytes
-                        // from 0x62000, otherwise 0x1000 * 11 = 0xB000 bytes from 0x6C000. Both
-                        // regions end at 0x78000.
+                        // from 0x62000, otherwise 0x1000 * 11 = 0xB000 bytes from 0x6C000. The
+                        // first region ends at 0x78000, the second at 0x77000.
                         var data = this.LastBinMoreChannel.Value ? sdk.UpgradeRead(dev, 0x62000, 0x2000 * 11) : sdk.UpgradeRead(dev, 0x6C000, 0x1000 * 11);
                         this.ShowLog("Save complete, begin to save to file");
                         Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new Action(delegate { }));
@@ -132,8 +132,8 @@ namespace ACME
             // unknown.
             if (this.LastBinMoreChannel.HasValue)
             {
-                IDeviceSDK sdk = ((IController)this.controller).SDK;
-                IAudioDevice dev = ((IController)this.controller).Device;
+                IDeviceSDK sdk = this.controller.SDK;
+                IAudioDevice dev = this.controller.Device;
                 SaveFileDialog saveFileDialog = new SaveFileDialog();
                 saveFileDialog.DefaultExt = "*.pnv2";
                 saveFileDialog.CheckPathExists = true;
@@ -187,12 +187,12 @@ namespace ACME
                 this.ShowLog("Channel mode of the last bin file is unknown");
             }
         }
-        private void btnReboot_Click(Object e, RoutedEventArgs o)
+        private void btnReboot_Click(object sender, RoutedEventArgs e)
         {
-            IDeviceSDK sdk = ((IController)this.controller).SDK;
+            IDeviceSDK sdk = this.controller.SDK;
             // The view is closed right after the reboot request, without waiting for the device to
             // come back.
-            IAudioDevice dev = (IAudioDevice)((IController)base.controller).Device;
+            IAudioDevice dev = base.controller.Device;
             sdk.UpgradeReboot(dev);
             this.CloseMe();
         }

@@ -46,7 +46,7 @@ namespace ACME
         {
             base.InitShow(ctx);
 
-            IAudioAttribute ad = (IAudioAttribute)this.controller.DeviceData.DataDescription;
+            IAudioAttribute ad = this.controller.DeviceData.DataDescription;
             if (this.Vm == null)
             {
                 this.Vm = new ManufactureSetting(ad);
@@ -58,7 +58,7 @@ namespace ACME
                 this.Vm.CustomerIdLow = (byte)((ad.CustomerId >> 0) & 0xFF);
 
                 this.Vm.OutputCount = (byte)ad.GainOutCount;
-                this.Vm.BTDefaultVol = (byte)this.controller.DeviceData.BTDefaultVol;
+                this.Vm.BTDefaultVol = this.controller.DeviceData.BTDefaultVol;
                 this.Vm.EnableShowLessEQ = ad.EnableShowLessEQ;
                 this.Vm.EnableConfigInputTypeByUser = ad.EnableConfigInputTypeByUser;
                 this.Vm.RawNoiseLevel = ad.RawNoiseLevel;
@@ -156,7 +156,7 @@ namespace ACME
             {
                 try
                 {
-                    ErrorEventArgs err = (ErrorEventArgs)this.controller.ExportManufactor(this.Vm);
+                    ErrorEventArgs err = this.controller.ExportManufactor(this.Vm);
                     if (err != null && err.Reason == FailReason.Success)
                     {
                         using (Stream strm = new FileStream(saveFileDlg.FileName, FileMode.Create, FileAccess.Write, FileShare.None))
@@ -205,14 +205,14 @@ namespace ACME
             if (result.HasValue && result.Value)
             {
                 using (FileStream strm = new FileStream(openFileDlg.FileName, FileMode.Open, FileAccess.Read, FileShare.Read))
-                using (BinaryReader bw = new BinaryReader(strm))
+                using (BinaryReader reader = new BinaryReader(strm))
                 {
                     // Block size picks the file layout: 8192 bytes for M1212SDK devices, 4096
                     // otherwise. Every offset below is relative to the end of this block.
                     int elm_size = this.controller.SDK is ACME.Device.M1212SDK ? 8192 : 4096;
                     try
                     {
-                        long input_size = bw.BaseStream.Length;
+                        long input_size = reader.BaseStream.Length;
                         int read_size;
                         Version v;
 
@@ -243,7 +243,7 @@ namespace ACME
 
                         // Only the recognised layout is consumed here, so the stream stays
                         // positioned at the remark string written after the blocks on export.
-                        byte[] buffer = bw.ReadBytes(read_size);
+                        byte[] buffer = reader.ReadBytes(read_size);
                         if (buffer == null)
                         {
                             throw new Exception("Manufactory_ReadFileErr");
@@ -354,7 +354,7 @@ namespace ACME
                         // The remark is a length-prefixed string as written by
                         // BinaryWriter.Write(string) in Export_Click. A missing remark raises an
                         // end-of-stream exception, which is caught and shown below.
-                        this.Vm.Remark = bw.ReadString();
+                        this.Vm.Remark = reader.ReadString();
                         string str = this.FindResource("Manufactory_FileReadDone").ToString();
                         this.ShowLog(new OnInfoArg(str, LogInfoLevel.OP));
                     }
@@ -395,11 +395,11 @@ namespace ACME
 
         private bool JudgeFirmwareType()
         {
-            ((IAudioDevice)this.controller.Device).Close();
+            this.controller.Device.Close();
             this.Context.ConstructContext(true, null);
 
-            IAudioDevice infc = this.Context.ActiveDevice;
-            if (infc == null || !infc.ActualConnected)
+            IAudioDevice device = this.Context.ActiveDevice;
+            if (device == null || !device.ActualConnected)
             {
                 ShowLog(new OnErrorArg("设备没有正确连接，无法下载厂测设置的配置文件。", 10));
                 return false;
@@ -411,7 +411,7 @@ namespace ACME
                 return false;
             }
 
-            ErrorEventArgs err = (ErrorEventArgs)this.controller.ExportManufactor(this.Vm);
+            ErrorEventArgs err = this.controller.ExportManufactor(this.Vm);
             if (err == null || err.Reason != FailReason.Success)
             {
                 ShowLog(new OnErrorArg("导出厂测设置失败。", 9));
@@ -427,7 +427,7 @@ namespace ACME
                 return false;
             }
 
-            int i = 0;
+            int i;
             for (i = 0; i < data.Length; ++i)
             {
                 if (data[i] != this.ManufacturerData[i])

@@ -42,9 +42,9 @@ namespace ACME
         {
             this.Controller = controller;
 
-            MainViewModel viewmodel = Controller.Context.TopViewModel as MainViewModel;
+            MainViewModel mainVM = Controller.Context.TopViewModel as MainViewModel;
 
-            PairSyncGroupDefine viewModel = viewmodel.SyncPairGroupVM;
+            PairSyncGroupDefine pairGroupVM = mainVM.SyncPairGroupVM;
 
             // The dialog edits a separate copy, so the main view model changes only when
             // SaveConfig runs. Cancel leaves the shared settings as they were.
@@ -52,10 +52,10 @@ namespace ACME
             _ui.Type = GroupType.OutputSACD;
             _ui.IsUIUse = true;
 
-            viewModel.CloneTo(_ui);
+            pairGroupVM.CloneTo(_ui);
 
             StringBuilder sb = new StringBuilder();
-            foreach (OutputChannelSyncGroup group in viewModel.Defines)
+            foreach (OutputChannelSyncGroup group in pairGroupVM.Defines)
             {
                 //声道组只有一个子项，则不用显示
                 if (group.Items.Count <= 1)
@@ -71,14 +71,14 @@ namespace ACME
                 sb.Append(str).Append(wwycopm88pZQOpZQvP.HATvAinK0qiHRVvEg0.ALtx5dPCMI(1760));
             }
 
-            // The window size is read and scaled only after InitializeComponent, so the scaling
-            // works from the size set in the XAML.
+            // When the main window is maximized, the window size is scaled after
+            // InitializeComponent.
             InitializeComponent();
 
-            if (viewmodel.ShowWindowMax)
+            if (mainVM.ShowWindowMax)
             {
-                this.Width = this.Width * viewmodel.ScaleX;
-                this.Height = this.Height * viewmodel.ScaleY;
+                this.Width = this.Width * mainVM.ScaleX;
+                this.Height = this.Height * mainVM.ScaleY;
             }
 
             // The check boxes bind to the copy, not to the main view model.

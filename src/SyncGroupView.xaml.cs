@@ -23,14 +23,14 @@ namespace ACME
 
         private void TextBlock_MouseMove(object sender, MouseEventArgs e)
         {
-            TextBlock txtDevice = sender as TextBlock;
-            if (txtDevice != null && e.LeftButton == MouseButtonState.Pressed)
+            TextBlock txtChannel = sender as TextBlock;
+            if (txtChannel != null && e.LeftButton == MouseButtonState.Pressed)
             {                
                 // The item is removed from the unassigned list only when the drop target reports
                 // Move; a cancelled drag leaves it in place.
-                if (DragDrop.DoDragDrop(txtDevice, txtDevice.Tag, DragDropEffects.Move) == DragDropEffects.Move)
+                if (DragDrop.DoDragDrop(txtChannel, txtChannel.Tag, DragDropEffects.Move) == DragDropEffects.Move)
                 {
-                    VmLocal.UnDefines.Remove((OutputChannelItem)txtDevice.Tag);
+                    VmLocal.UnDefines.Remove((OutputChannelItem)txtChannel.Tag);
                 }
             }
         }
@@ -141,16 +141,16 @@ namespace ACME
 
         private void Contents_MouseUp(object sender, MouseButtonEventArgs e)
         {
-            TextBlock txtDevice = sender as TextBlock;
-            if (txtDevice == null)
+            TextBlock txtChannel = sender as TextBlock;
+            if (txtChannel == null)
                 return;
 
             if(e.ChangedButton == MouseButton.Left){
-                 OutputChannelItem item = (OutputChannelItem)txtDevice.Tag;
+                 OutputChannelItem item = (OutputChannelItem)txtChannel.Tag;
                  var group = (from g in VmLocal.Defines
                              where g.Key == item.BelongGroup
                              select g).First();
-                 ListBox lb = ControlUtil.FindParent<ListBox>(txtDevice,null);
+                 ListBox lb = ControlUtil.FindParent<ListBox>(txtChannel,null);
                  lb.SelectedItem = item;
             }
         }
@@ -182,7 +182,7 @@ namespace ACME
             }
             
             IDeviceData deviceData = this.context.ActiveDeviceData;
-            var mo = this.context.TopViewModel as MainViewModel;
+            var mainVM = this.context.TopViewModel as MainViewModel;
             
             Dictionary<string, List<uint>> pairGroup = new Dictionary<string,List<uint>>();
 
@@ -194,13 +194,13 @@ namespace ACME
             {
                 IOutputChannelData outputData = deviceData.OutputChannelDatas[item.ChNo];
 
-                if (((PairSyncGroupDefine)mo.SyncPairGroupVM).UseOutputTypeMatchPolicy)
+                if (mainVM.SyncPairGroupVM.UseOutputTypeMatchPolicy)
                 {
                     if (outputData.OutputType == OutputType.None)
                     {
                         continue;
                     }
-                    OutputTypeSelectVM define = ((OutputTypePopupViewVM)mo.CurrentOVM).outputTypeDefines[outputData.OutputType];
+                    OutputTypeSelectVM define = mainVM.CurrentOVM.outputTypeDefines[outputData.OutputType];
                     if (define.Side != Side.Left && define.Side != Side.Right)
                     {
                         continue;
@@ -242,44 +242,44 @@ namespace ACME
                 // from index 0.
                 if (p.Value != null && p.Value.Count > 1)
                 {
-                    OutputChannelSyncGroup vm = VmLocal.Defines[groupIndex];
+                    OutputChannelSyncGroup targetGroup = VmLocal.Defines[groupIndex];
 
                     #region 組合輸出群組
 
                     foreach (var ch in p.Value)
                     {
-                        OutputChannelItem us = VmLocal.UnDefines.FirstOrDefault(c => c.ChNo == ch);
-                        if (us != null)
+                        OutputChannelItem channelItem = VmLocal.UnDefines.FirstOrDefault(c => c.ChNo == ch);
+                        if (channelItem != null)
                         {
-                            vm.Items.Add(us);
-                            us.BelongGroup = vm.Key;
+                            targetGroup.Items.Add(channelItem);
+                            channelItem.BelongGroup = targetGroup.Key;
                             // The main channel is set at most once per group and only when
                             // RelatePolicy is off. By channel number, Left takes the first channel
                             // added and Right the second; Both sets none.
-                            if (vm.MainChNo == null && !VmLocal.RelatePolicy)
+                            if (targetGroup.MainChNo == null && !VmLocal.RelatePolicy)
                             {
-                                if (((PairSyncGroupDefine)mo.SyncPairGroupVM).UseOutputTypeMatchPolicy)
+                                if (mainVM.SyncPairGroupVM.UseOutputTypeMatchPolicy)
                                 {
                                     #region 依OutputType 找出CH
                                     IOutputChannelData outputData = deviceData.OutputChannelDatas[ch];
                                     // By output type, the first channel whose defined side equals
                                     // the chosen side becomes main; with Both no channel matches,
                                     // so MainChNo stays null.
-                                    if (((OutputTypePopupViewVM)mo.CurrentOVM).outputTypeDefines[outputData.OutputType].Side == side)
+                                    if (mainVM.CurrentOVM.outputTypeDefines[outputData.OutputType].Side == side)
                                     {
-                                        vm.MainChNo = ch;
+                                        targetGroup.MainChNo = ch;
                                     }
                                     #endregion
                                 }
-                                else if (side == Side.Left && vm.Items.Count == 1 || side == Side.Right && vm.Items.Count == 2)
+                                else if (side == Side.Left && targetGroup.Items.Count == 1 || side == Side.Right && targetGroup.Items.Count == 2)
                                 {
-                                    vm.MainChNo = ch;
+                                    targetGroup.MainChNo = ch;
                                 }
                             }
                              
                             // Removing from UnDefines inside the loop over p.Value is fine because
                             // the loop enumerates the bucket list, not UnDefines.
-                            VmLocal.UnDefines.Remove(us);
+                            VmLocal.UnDefines.Remove(channelItem);
                         }
                     }
                     groupIndex++;
@@ -293,8 +293,7 @@ namespace ACME
             
             foreach(var l in li)
             {
-                OutputChannelSyncGroup group;
-                group = l.DataContext as OutputChannelSyncGroup;
+                OutputChannelSyncGroup group = l.DataContext as OutputChannelSyncGroup;
                
                 if (group != null)
                 {
@@ -346,7 +345,7 @@ namespace ACME
                 }                
             }
 
-            base.Start_Button_Click(sender, e); ;
+            base.Start_Button_Click(sender, e);
         }
 
         private class DragSourceItem

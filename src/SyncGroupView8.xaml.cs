@@ -51,7 +51,6 @@ namespace ACME
                 e.Effects = DragDropEffects.None;  
                 e.Handled = true;
             }
-            return;
         }
 
         private void Border_Drop(object sender, DragEventArgs e)
@@ -68,7 +67,6 @@ namespace ACME
             VmLocal.InsertIntoUndefine(dragItem);
 
             e.Effects = DragDropEffects.Move;
-            return;
         }
 
         private void TextBlock_MouseMove2(object sender, MouseEventArgs e)
@@ -87,7 +85,7 @@ namespace ACME
             // The group is found before the drag starts. First throws if no group has the
             // channel's key.
             OutputChannelSyncGroup ocsGroup = VmLocal.Defines.First(i => i.Key == item.BelongGroup);
-            ListBox ToList = ControlUtil.FindParent<ListBox>((DependencyObject)sender, null);
+            ListBox fromList = ControlUtil.FindParent<ListBox>((DependencyObject)sender, null);
 
             // The drag runs with the whole view as its source. The old group is removed from only
             // after a Move, so a cancelled drag leaves the channel where it was.
@@ -98,22 +96,21 @@ namespace ACME
 
             // After a channel leaves, the list keeps any selection it still has. Otherwise its
             // first remaining item is selected, so the group still shows a main channel.
-            if (ToList.SelectedItem != null)
+            if (fromList.SelectedItem != null)
             {
                 return;
             }
-            if (ToList.Items.Count <= 0)
+            if (fromList.Items.Count <= 0)
             {
                 return;
             }
-            ToList.SelectedIndex = 0;
+            fromList.SelectedIndex = 0;
         }
 
         private void GroupOne_List_DragOver(object sender, DragEventArgs e)
         {
             ListBox list = (ListBox)sender;
-            OutputChannelItem channelItem;
-            channelItem = e.Data.GetData(typeof(OutputChannelItem)) as OutputChannelItem;
+            OutputChannelItem channelItem = e.Data.GetData(typeof(OutputChannelItem)) as OutputChannelItem;
             // A group refuses a channel it already holds. Channels with no group, from the
             // undefined list, are accepted.
             if (channelItem == null ||
@@ -127,8 +124,7 @@ namespace ACME
         private void GroupOne_List_Drop(object sender, DragEventArgs e)
         {
             ListBox list = (ListBox)sender;
-            OutputChannelItem channelItem;
-            channelItem = e.Data.GetData(typeof(OutputChannelItem)) as OutputChannelItem;
+            OutputChannelItem channelItem = e.Data.GetData(typeof(OutputChannelItem)) as OutputChannelItem;
             if (channelItem == null)
             {
                 e.Effects = DragDropEffects.None;
@@ -144,17 +140,17 @@ namespace ACME
 
             e.Effects = DragDropEffects.Move;
 
-            VmLocal.SetChToGroup(channelItem.ChNo, (list.Tag.ToString()));
+            VmLocal.SetChToGroup(channelItem.ChNo, list.Tag.ToString());
             // A channel dropped into an empty group becomes its selected main channel. A group
             // that has lost its selection also falls back to its first item.
             if (list.Items.Count == 1)
             {
-                list.SelectedItem = ((System.Windows.Controls.ItemCollection)(list.Items))[0];
+                list.SelectedItem = list.Items[0];
             }
             else 
             if (list.SelectedItem == null && list.Items.Count > 0)
             {
-                list.SelectedItem = ((System.Windows.Controls.ItemCollection)(list.Items))[0];
+                list.SelectedItem = list.Items[0];
             }
         }
 
@@ -192,12 +188,12 @@ namespace ACME
             VmLocal.ClearDefine();
             foreach (OutputChannelSyncGroup group in VmLocal.Defines)
             {
-                int temp;
+                int pairNo;
                 // The group key is read as a 1-based pair number. Key "3" takes channels 4 and 5.
-                // A key that does not parse leaves temp at 0 and looks for channels -2 and -1.
-                int.TryParse(group.Key, out temp);
+                // A key that does not parse leaves pairNo at 0 and looks for channels -2 and -1.
+                int.TryParse(group.Key, out pairNo);
 
-                OutputChannelItem item = VmLocal.UnDefines.FirstOrDefault(i => i.ChNo == ((temp - 1) * 2));
+                OutputChannelItem item = VmLocal.UnDefines.FirstOrDefault(i => i.ChNo == (pairNo - 1) * 2);
                 if (item != null)
                 {
                     group.Items.Add(item);
@@ -210,7 +206,7 @@ namespace ACME
                     }
                 }
 
-                item = VmLocal.UnDefines.FirstOrDefault(i => i.ChNo == ((temp - 1) * 2 + 1));
+                item = VmLocal.UnDefines.FirstOrDefault(i => i.ChNo == (pairNo - 1) * 2 + 1);
                 if (item != null)
                 {
                     group.Items.Add(item);
