@@ -92,11 +92,11 @@ namespace ACME
                 }
             }
 
-            var defaultGroupForDelay = mainVm.SyncDelayGroupVM;
+            var delayGroupVm = mainVm.SyncDelayGroupVM;
             // This runs on every call, even when the sync groups were not rebuilt. It gives 4
             // delay groups up to 8 channels and 6 above, so 8 channels gives 4.
-            defaultGroupForDelay.GroupCount = channelCount <= 8 ? 4 : 6;
-            defaultGroupForDelay.Setup(false, true);
+            delayGroupVm.GroupCount = channelCount <= 8 ? 4 : 6;
+            delayGroupVm.Setup(false, true);
         }
     }
 }

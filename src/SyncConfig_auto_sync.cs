@@ -41,7 +41,7 @@ namespace ACME
             // the per-channel reset.
             int count = mainVm.SyncGroupVM.GroupCount;
 
-            var group_vm = mainVm.SyncGroupVM as ACME.ViewModel.AllSyncGroupDefine;
+            var group_vm = mainVm.SyncGroupVM;
 
             // Exactly 8 channels give 4 groups, more than 8 give 6, fewer give 2.
             if (channelCount == 8)

@@ -16,7 +16,7 @@ namespace ACME
         public void SetConfig(MainViewModel mainVm)
         {
             mainVm.SyncGroupVM.AutoActive = false;
-            ((AllSyncGroupDefine)mainVm.SyncGroupVM).UIType = 0;
+            mainVm.SyncGroupVM.UIType = 0;
             mainVm.SyncGroupVM.SupportRelate = false;
             mainVm.SyncGroupVM.RelatePolicy = false;
             mainVm.SyncGroupVM.SupportUIConfig = true;
@@ -65,9 +65,9 @@ namespace ACME
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetConfigDefault(MainViewModel mainVm, UInt32 channelCount)
         {
-            AllSyncGroupDefine syncG=(AllSyncGroupDefine)mainVm.SyncGroupVM;
+            AllSyncGroupDefine syncG=mainVm.SyncGroupVM;
             
-            PairSyncGroupDefine syncPG=(PairSyncGroupDefine)mainVm.SyncPairGroupVM;
+            PairSyncGroupDefine syncPG=mainVm.SyncPairGroupVM;
             // Only 8 and 10 channels have their own layouts; 9, 11 and more all fall to the
             // three-group case.
             if (channelCount < 8)
@@ -106,10 +106,9 @@ namespace ACME
             // group from an earlier setup.
             IOutputChannelData[] channelDatas=mainVm.Context.ActiveDeviceData.OutputChannelDatas;
 
-            int channelCounter = 0;
-            for (; channelCounter < channelDatas.Length; channelCounter++)
+            for (int i = 0; i < channelDatas.Length; i++)
             {
-                ACME.Data.OutputChannelData channel = (ACME.Data.OutputChannelData)channelDatas[channelCounter];
+                ACME.Data.OutputChannelData channel = (ACME.Data.OutputChannelData)channelDatas[i];
                 channel.GainLinkStatus.Affected = false;
                 channel.GainLinkStatus.Linking = false;
                 channel.GainLinkStatus.LinkingGroup = "";
@@ -132,7 +131,6 @@ namespace ACME
             // Reset to one group because the count may have changed since SetConfig.
             mainVm.SyncGainGroupVM.GroupCount = 1;
             mainVm.SyncGainGroupVM.Setup(false, true);
-            return;
         }
 
     }

@@ -1,7 +1,6 @@
 using ACME.Data;
 using ACME.Interface;
 using ACME.ViewModel;
-using System.Linq;
 using System.Runtime.CompilerServices;
 
 namespace ACME
@@ -88,7 +87,7 @@ namespace ACME
                 data.ChannelCount = (int)channelCount;
 
                 //设置同步默认分组
-                IOutputChannelData[] dataChannels = mainVm.Context.ActiveDeviceData.OutputChannelDatas.ToArray();
+                IOutputChannelData[] dataChannels = mainVm.Context.ActiveDeviceData.OutputChannelDatas;
                 for (int i = 0; i < dataChannels.Length; i++)
                 {
                     //重置关联同步状态

@@ -15,7 +15,7 @@ namespace ACME
         public void SetConfig(ViewModel.MainViewModel mainVm)
         {
             mainVm.SyncGroupVM.AutoActive = false;
-            ((ViewModel.AllSyncGroupDefine)mainVm.SyncGroupVM).UIType = 0;
+            mainVm.SyncGroupVM.UIType = 0;
             mainVm.SyncGroupVM.SupportRelate = false;
             mainVm.SyncGroupVM.RelatePolicy = false;
             mainVm.SyncGroupVM.SupportUIConfig = true;
@@ -64,10 +64,10 @@ namespace ACME
             ViewModel.PairSyncGroupDefine pairGroupDef;
             ViewModel.GainSyncGroupDefine gainGroupDef;
             ViewModel.DelaySyncGroupDefine delayGroupDef;
-            Interface.IOutputChannelData[] allOutputHandlers;
+            Interface.IOutputChannelData[] outputChannels;
             int outputIndex;
 
-            allGroupDef = (ViewModel.AllSyncGroupDefine)mainVm.SyncGroupVM;
+            allGroupDef = mainVm.SyncGroupVM;
             // Counts below 8, exactly 8 and exactly 10 get two groups each; 9, 11 or more get
             // three groups with the larger default layout.
             if (channelCount < 8)
@@ -92,7 +92,7 @@ namespace ACME
             }
 
             allGroupDef.Setup(true, true);
-            pairGroupDef = (ViewModel.PairSyncGroupDefine)mainVm.SyncPairGroupVM;
+            pairGroupDef = mainVm.SyncPairGroupVM;
             if (pairGroupDef.UseOutputTypeMatchPolicy)
             {
                 // With output-type matching, pairs are formed from output types, so no fixed pair
@@ -108,7 +108,7 @@ namespace ACME
                 pairGroupDef.Setup(true, false);
             }
 
-            gainGroupDef = (ViewModel.GainSyncGroupDefine)mainVm.SyncGainGroupVM;
+            gainGroupDef = mainVm.SyncGainGroupVM;
             int previousGainGroupCount = gainGroupDef.GroupCount;
             gainGroupDef.GroupCount = 1;
             // Rebuild only when the gain layout is stale: the group count differed before being
@@ -122,20 +122,19 @@ namespace ACME
                 // gain group that no longer exists.
                 gainGroupDef.Setup(false, true);
                 gainGroupDef.ChannelCount = (int)channelCount;
-                allOutputHandlers = mainVm.Context.ActiveDeviceData.OutputChannelDatas;
-                for (outputIndex = 0; (outputIndex < allOutputHandlers.Length); outputIndex = (outputIndex + 1))
+                outputChannels = mainVm.Context.ActiveDeviceData.OutputChannelDatas;
+                for (outputIndex = 0; outputIndex < outputChannels.Length; outputIndex++)
                 {
-                    Data.OutputChannelData curOutputHandler;
-                    curOutputHandler = ((Data.OutputChannelData)allOutputHandlers[outputIndex]);
-                    curOutputHandler.GainLinkStatus.Affected = false;
-                    curOutputHandler.GainLinkStatus.Linking = false;
+                    Data.OutputChannelData outputChannel = (Data.OutputChannelData)outputChannels[outputIndex];
+                    outputChannel.GainLinkStatus.Affected = false;
+                    outputChannel.GainLinkStatus.Linking = false;
                     // An empty group name together with both flags false marks the channel as not
                     // gain-linked.
-                    curOutputHandler.GainLinkStatus.LinkingGroup = "";
+                    outputChannel.GainLinkStatus.LinkingGroup = "";
                 }
             }
 
-            delayGroupDef = (ViewModel.DelaySyncGroupDefine)mainVm.SyncDelayGroupVM;
+            delayGroupDef = mainVm.SyncDelayGroupVM;
             if (delayGroupDef.GroupCount != delayGroupDef.Defines.Count
                 || delayGroupDef.Defines.Count == 0
                 || !delayGroupDef.AutoActive
@@ -145,16 +144,15 @@ namespace ACME
                 // or channel count changed since the last build.
                 delayGroupDef.Setup(false, true);
                 delayGroupDef.ChannelCount = (int)channelCount;
-                allOutputHandlers = mainVm.Context.ActiveDeviceData.OutputChannelDatas;
-                for (outputIndex = 0; (outputIndex < allOutputHandlers.Length); outputIndex = (outputIndex + 1))
+                outputChannels = mainVm.Context.ActiveDeviceData.OutputChannelDatas;
+                for (outputIndex = 0; outputIndex < outputChannels.Length; outputIndex++)
                 {
-                    Data.OutputChannelData curOutputHandler;
-                    curOutputHandler = ((Data.OutputChannelData)allOutputHandlers[outputIndex]);
-                    curOutputHandler.DelayLinkStatus.Affected = false;
-                    curOutputHandler.DelayLinkStatus.Linking = false;
+                    Data.OutputChannelData outputChannel = (Data.OutputChannelData)outputChannels[outputIndex];
+                    outputChannel.DelayLinkStatus.Affected = false;
+                    outputChannel.DelayLinkStatus.Linking = false;
                     // Clears delay link state on every output for the same reason as the gain
                     // reset above.
-                    curOutputHandler.DelayLinkStatus.LinkingGroup = "";
+                    outputChannel.DelayLinkStatus.LinkingGroup = "";
                 }
             }
         }

@@ -66,9 +66,7 @@ namespace ACME
             }
             all.Setup(true, true);
 
-            // The cast result is used without a null check, so SyncPairGroupVM must hold a
-            // PairSyncGroupDefine or the next line throws.
-            pair = mainVm.SyncPairGroupVM as PairSyncGroupDefine;
+            pair = mainVm.SyncPairGroupVM;
 
             // With output-type matching on, as SetConfig sets it, no fixed pairs are made.
             if (pair.UseOutputTypeMatchPolicy)

@@ -43,7 +43,7 @@ namespace ACME
         public void SetConfigDefault(MainViewModel mainVm, uint channelCount)
         {
             AllSyncGroupDefine groupVM = mainVm.SyncGroupVM;
-            // Group count and default layout must be set before Setup on line 61.
+            // Group count and default layout must be set before the Setup call below.
             if (channelCount < 8)
             {
                 groupVM.GroupCount = 2;
@@ -73,7 +73,7 @@ namespace ACME
             {
                 // Integer division drops an odd last channel: 7 channels give 3 pairs, 8 give 4; a
                 // count of 0 or 1 gives no pairs.
-                pairGroupVM.GroupCount = ((int)channelCount) / 2;
+                pairGroupVM.GroupCount = (int)channelCount / 2;
                 pairGroupVM.Setup(true, false);
             }
 

@@ -19,17 +19,17 @@ namespace ACME
             mainVm.SyncGroupVM.SupportRelate = true;
             mainVm.SyncGroupVM.RelatePolicy = true;
             // The chained assignment sets all four Support flags to true in one statement.
-            mainVm.SyncGroupVM.SupportUIConfig = (mainVm.SyncGroupVM.SupportGain = (mainVm.SyncGroupVM.SupportEQ = (mainVm.SyncGroupVM.SupportFilter = true)));
-            mainVm.SyncGroupVM.IncludeEQ = (mainVm.SyncGroupVM.IncludeGain = (mainVm.SyncGroupVM.IncludeFilter = true));
+            mainVm.SyncGroupVM.SupportUIConfig = mainVm.SyncGroupVM.SupportGain = mainVm.SyncGroupVM.SupportEQ = mainVm.SyncGroupVM.SupportFilter = true;
+            mainVm.SyncGroupVM.IncludeEQ = mainVm.SyncGroupVM.IncludeGain = mainVm.SyncGroupVM.IncludeFilter = true;
             // Delay is left out of the shared settings while EQ, gain and filter are included.
             mainVm.SyncGroupVM.IncludeDelay = false;
 
             mainVm.SyncPairGroupVM.AutoActive = false;
             mainVm.SyncPairGroupVM.SupportRelate = true;
             mainVm.SyncPairGroupVM.RelatePolicy = true;
-            mainVm.SyncPairGroupVM.SupportUIConfig = (mainVm.SyncPairGroupVM.SupportGain = (mainVm.SyncPairGroupVM.SupportEQ = (mainVm.SyncPairGroupVM.SupportFilter = true)));
+            mainVm.SyncPairGroupVM.SupportUIConfig = mainVm.SyncPairGroupVM.SupportGain = mainVm.SyncPairGroupVM.SupportEQ = mainVm.SyncPairGroupVM.SupportFilter = true;
             mainVm.SyncPairGroupVM.UseOutputTypeMatchPolicy = false;
-            mainVm.SyncPairGroupVM.IncludeEQ = (mainVm.SyncPairGroupVM.IncludeGain = (mainVm.SyncPairGroupVM.IncludeFilter = true));
+            mainVm.SyncPairGroupVM.IncludeEQ = mainVm.SyncPairGroupVM.IncludeGain = mainVm.SyncPairGroupVM.IncludeFilter = true;
             mainVm.SyncPairGroupVM.IncludeDelay = false;
 
             mainVm.SyncGainGroupVM.AutoActive = false;

@@ -41,14 +41,14 @@ namespace ACME
 			// Integer division drops an odd last channel, so 7 channels give 3 groups and channel
 			// 6 stays unpaired; 0 or 1 channel gives no groups.
 			allSyncGroupDefine.GroupCount = (int)channelCount / 2;
-			for (uint num = 0u; num < allSyncGroupDefine.GroupCount; num++)
+			for (uint groupIndex = 0u; groupIndex < allSyncGroupDefine.GroupCount; groupIndex++)
 			{
 				// Each default group links neighbouring channels, so group 2 holds channels 4 and
 				// 5.
 				allSyncGroupDefine.DefaultGroupSetting.Add(new uint[2]
 				{
-					num * 2,
-					num * 2 + 1
+					groupIndex * 2,
+					groupIndex * 2 + 1
 				});
 			}
 			allSyncGroupDefine.Setup(true, true);
