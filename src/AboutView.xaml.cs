@@ -19,12 +19,12 @@ namespace ACME
         /// Counts clicks on the main grid and is never reset, so the customer line stays visible
         /// once shown.
         /// </summary>
-        int cnt = 0;
+        int mainGridClickCount = 0;
         /// <summary>
         /// Counts clicks on the device version; the sub-controller is queried on the second click
         /// and again on every later click.
         /// </summary>
-        int V2 = 0;
+        int versionClickCount = 0;
         public AboutView()
         {
             app = Application.Current as IApp;
@@ -32,8 +32,8 @@ namespace ACME
         }
         private void MainGrid_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            cnt++;
-            if (cnt >= 3)
+            mainGridClickCount++;
+            if (mainGridClickCount >= 3)
             {
                 txtCust.Visibility = System.Windows.Visibility.Visible;
             }
@@ -47,8 +47,8 @@ namespace ACME
         }
         private void DeviceVersion_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            V2++;
-            if (V2 >= 2)
+            versionClickCount++;
+            if (versionClickCount >= 2)
             {
                 // Only an M1212SDK can report a sub-controller version; with any other SDK the
                 // click does nothing.
@@ -64,11 +64,11 @@ namespace ACME
                         Vm.ShowSubMCUVersion = true;
                         if (reason.Reason == FailReason.None)
                         {
-                            string subviewDescription = reason.Value as string;
-                            Vm.SubDeviceVersion = subviewDescription;
+                            string subVersion = reason.Value as string;
+                            Vm.SubDeviceVersion = subVersion;
                             // A match means the main version string contains the sub version, so a
                             // main version of "1.20.3" matches a sub version of "1.20".
-                            Vm.SubDeviceMatch = Vm.DeviceVersion.Contains(subviewDescription);
+                            Vm.SubDeviceMatch = Vm.DeviceVersion.Contains(subVersion);
                         }
                         else
                         {

@@ -80,7 +80,7 @@ namespace ACME
             // Clear walks channel numbers 0 to OutCount minus 1.
             for (uint i = 0; i < ((IDeviceData)DataContext).OutCount; i++)
             {
-                (Vm.SyncDelayGroupVM as ViewModel.SyncGroupViewModel<uint>).SetChToGroup(i, "");
+                Vm.SyncDelayGroupVM.SetChToGroup(i, "");
             }
         }
 
@@ -113,17 +113,16 @@ namespace ACME
             if (linkingGroup == groupName)
                 groupName = "";
 
-            (Vm.SyncDelayGroupVM as ViewModel.SyncGroupViewModel<uint>).SetChToGroup(ch.OutputChannelNo, groupName);
+            Vm.SyncDelayGroupVM.SetChToGroup(ch.OutputChannelNo, groupName);
         }
 
         private void OnSelectChannel(object sender, SelectionChangedEventArgs e)
         {
-            var sch = sender as ListBox;
-            var ch = sch.SelectedItem as ACME.Data.OutputChannelData;
+            var listBox = sender as ListBox;
+            var ch = listBox.SelectedItem as ACME.Data.OutputChannelData;
             if (ch == null) return;
 
             var devData = context.ActiveDeviceData;
-            var ctVM = context.TopViewModel;
             ch.DelayLinkStatus.Active = true;
             ch.DelayLinkStatus.Affected = false;
 

@@ -33,16 +33,16 @@ namespace ACME
             this.Vm = ctx.TopViewModel as ViewModel.MainViewModel;
 
             // 지연 그룹을 초기화 한다.
-            int Count = Vm.SyncDelayGroupVM.GroupCount;
-            // A list already holding Count entries plus the release entry is left as is;
-            // otherwise it is rebuilt as "1".."Count" plus the release entry, e.g. Count 3 gives
-            // 1, 2, 3, 해제.
-            if (Count + 1 == Vm.DelayGroupList.Count) return;
+            int groupCount = Vm.SyncDelayGroupVM.GroupCount;
+            // A list already holding groupCount entries plus the release entry is left as is;
+            // otherwise it is rebuilt as "1".."groupCount" plus the release entry, e.g.
+            // groupCount 3 gives 1, 2, 3, 해제.
+            if (groupCount + 1 == Vm.DelayGroupList.Count) return;
 
             Vm.DelayGroupList.Clear();
-            for (int i = 1; i <= Count + 1; i++)
+            for (int i = 1; i <= groupCount + 1; i++)
             {
-                if (i > Count) Vm.DelayGroupList.Add("해제");
+                if (i > groupCount) Vm.DelayGroupList.Add("해제");
                 else Vm.DelayGroupList.Add(i.ToString());
             }
         }
@@ -80,19 +80,15 @@ namespace ACME
             }
 			
 			Vm.SyncDelayGroupVM.SetChToGroup(CH.OutputChannelNo, GroupName);
-            return;
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void Button_Click_1(object sender, RoutedEventArgs e)
         {
-            uint i;
             // Empty group name for every output channel 0..OutCount-1 takes each out of its group.
-            for (i = 0; i < (this.DataContext as IDeviceData).OutCount; i++)
+            for (uint i = 0; i < (this.DataContext as IDeviceData).OutCount; i++)
                 Vm.SyncDelayGroupVM.SetChToGroup(i, "");
-
-            return;
         }
     }
 }

@@ -16,7 +16,7 @@ namespace ACME
 	public partial class HomePage : UserControl
 	{
 		/// <summary>
-		/// Code-behind for the home screen; every action is forwarded to the static routed commands
+		/// Code-behind for the home screen; most actions are forwarded to the static routed commands
 		/// on MainWindowBase, passing an entry number or null.
 		/// </summary>
 		public HomePage()
@@ -31,9 +31,9 @@ namespace ACME
 		private void btnCon_Click(object sender, RoutedEventArgs e)
 		{
 			// Per-entry buttons rely on their DataContext being an AuthSetting; any other context
-			// makes context null and the next line throws.
-			var context = ((sender as FrameworkElement).DataContext as AuthSetting);
-			ACME.UIBase.MainWindowBase.LoadCommand.Execute(context.No, sender as IInputElement);
+			// makes scene null and the next line throws.
+			var scene = (sender as FrameworkElement).DataContext as AuthSetting;
+			ACME.UIBase.MainWindowBase.LoadCommand.Execute(scene.No, sender as IInputElement);
 		}
 
 		protected void BtnSourcePairScene_Click(object sender, RoutedEventArgs e)
@@ -46,8 +46,8 @@ namespace ACME
 
 		private void btnSyn_Click(object sender, RoutedEventArgs e)
 		{
-			var context = (sender as FrameworkElement).DataContext as AuthSetting;
-			ACME.UIBase.MainWindowBase.PutCommand.Execute(context.No, sender as IInputElement);
+			var scene = (sender as FrameworkElement).DataContext as AuthSetting;
+			ACME.UIBase.MainWindowBase.PutCommand.Execute(scene.No, sender as IInputElement);
 		}
 
 		private void btnImportAllScenario_Click(object sender, RoutedEventArgs e)
@@ -60,8 +60,8 @@ namespace ACME
 			}
 			else
 			{
-				AuthSetting context = (sender as FrameworkElement).DataContext as AuthSetting;
-				ACME.UIBase.MainWindowBase.ImportCommand.Execute(context.No, sender as IInputElement);
+				AuthSetting scene = (sender as FrameworkElement).DataContext as AuthSetting;
+				ACME.UIBase.MainWindowBase.ImportCommand.Execute(scene.No, sender as IInputElement);
 			}
 		}
 
@@ -73,8 +73,8 @@ namespace ACME
 			}
 			else
 			{
-				AuthSetting context = (sender as FrameworkElement).DataContext as AuthSetting;
-				ACME.UIBase.MainWindowBase.ExportCommand.Execute(context.No, sender as IInputElement);
+				AuthSetting scene = (sender as FrameworkElement).DataContext as AuthSetting;
+				ACME.UIBase.MainWindowBase.ExportCommand.Execute(scene.No, sender as IInputElement);
 			}
 		}
 

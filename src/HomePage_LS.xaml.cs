@@ -29,8 +29,8 @@ namespace ACME
 
 		private void btnCon_Click(object sender, RoutedEventArgs e)
 		{
-			var context = (sender as FrameworkElement).DataContext as AuthSetting;
-			ACME.UIBase.MainWindowBase.LoadCommand.Execute(context.No, sender as IInputElement);
+			var scene = (sender as FrameworkElement).DataContext as AuthSetting;
+			ACME.UIBase.MainWindowBase.LoadCommand.Execute(scene.No, sender as IInputElement);
 		}
 
 		protected void BtnSourcePairScene_Click(object sender, RoutedEventArgs e)
@@ -43,8 +43,8 @@ namespace ACME
 
 		private void btnSyn_Click(object sender, RoutedEventArgs e)
 		{
-			var context = (sender as FrameworkElement).DataContext as AuthSetting;
-			ACME.UIBase.MainWindowBase.PutCommand.Execute(context.No, sender as IInputElement);
+			var scene = (sender as FrameworkElement).DataContext as AuthSetting;
+			ACME.UIBase.MainWindowBase.PutCommand.Execute(scene.No, sender as IInputElement);
 		}
 
 		private void btnImportAllScenario_Click(object sender, RoutedEventArgs e)
@@ -57,8 +57,8 @@ namespace ACME
 			}
 			else
 			{
-				var context = (sender as FrameworkElement).DataContext as AuthSetting;
-				ACME.UIBase.MainWindowBase.ImportCommand.Execute(context.No, sender as IInputElement);
+				var scene = (sender as FrameworkElement).DataContext as AuthSetting;
+				ACME.UIBase.MainWindowBase.ImportCommand.Execute(scene.No, sender as IInputElement);
 			}
 		}
 
@@ -70,8 +70,8 @@ namespace ACME
 			}
 			else
 			{
-				AuthSetting context = (sender as FrameworkElement).DataContext as AuthSetting;
-				ACME.UIBase.MainWindowBase.ExportCommand.Execute(context.No, sender as IInputElement);
+				AuthSetting scene = (sender as FrameworkElement).DataContext as AuthSetting;
+				ACME.UIBase.MainWindowBase.ExportCommand.Execute(scene.No, sender as IInputElement);
 			}
 		}
 

@@ -14,9 +14,9 @@ namespace ACME
         public uint currIn { get; set; }
         public uint currOut { get; set; }
 
-        private void GainCell_MouseEnter(Object e, MouseEventArgs o)
+        private void GainCell_MouseEnter(object sender, MouseEventArgs e)
         {
-            var element = e as FrameworkElement;
+            var element = sender as FrameworkElement;
             if (element == null)
                 return;
             var model = element.DataContext as MixGainViewModel;
@@ -48,7 +48,7 @@ namespace ACME
         /// Clears everything when the pointer leaves the list; entering another cell sets the
         /// highlighting again.
         /// </summary>
-        private void GainInOutSetting_MouseLeave(Object e, MouseEventArgs o)
+        private void GainInOutSetting_MouseLeave(object sender, MouseEventArgs e)
         {
             foreach (var item in InoutGainsCollection)
                 item.HighLight = false;
